@@ -1,0 +1,14 @@
+using System.Globalization;
+
+
+namespace sollaza
+{
+    /// <summary>
+    /// Platform reads and sets the current culture.
+    /// </summary>
+    public interface ILocalize
+    {
+        CultureInfo GetCurrentCultureInfo();
+        void SetLocale(CultureInfo ci);
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace sollaza.Util
+{
+    public class HttpClientHelper
+    {
+        static public HttpClient httpClient;
+        static public HttpResponseMessage response;
+
+        /// <summary>
+        /// Adds source and platform headers, then sends the request. Returns null on any exception,
+        /// including the 8-second timeout. Error status codes still come back as responses.
+        /// </summary>
+        public static async Task<HttpResponseMessage> sendRequestAsync(HttpRequestMessage httpRequest)
+        {
+            httpClient = new HttpClient();
+            httpClient.Timeout = TimeSpan.FromSeconds(8);
+
+            response = new HttpResponseMessage();
+
+            App _application = Application.Current as App;
+            httpRequest.Headers.Add("ff-source", _application.getSollazaAppSource);
+
+            // Every platform other than Android is reported as "ios".
+            string _platform = Device.RuntimePlatform == Device.Android ? "android" : "ios";
+            httpRequest.Headers.Add("ff-plateform", _platform);
+
+            try
+            {
+                response = await httpClient.SendAsync(httpRequest);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine(ex.Message);
+                response = null;
+            }
+
+            return response;
+        }
+
+        /// <summary>
+        /// Returns null on any failure or after 4 seconds. The caller owns the returned stream and
+        /// must dispose it.
+        /// </summary>
+        public static async Task<Stream> GetStreamAsync(Uri imageUrl)
+        {
+            httpClient = new HttpClient();
+            httpClient.Timeout = TimeSpan.FromSeconds(4);
+
+            try
+            {
+                Stream _stream = await httpClient.GetStreamAsync(imageUrl);
+                return _stream;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Returns null on any failure or after 4 seconds.
+        /// </summary>
+        public static async Task<byte[]> GetByteArrayAsync(Uri imageUrl)
+        {
+            httpClient = new HttpClient();
+            httpClient.Timeout = TimeSpan.FromSeconds(4);
+
+            try
+            {
+                byte[] _byteArray = await httpClient.GetByteArrayAsync(imageUrl);
+                return _byteArray;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+    }
+}
