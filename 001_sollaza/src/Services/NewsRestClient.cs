@@ -44,7 +44,7 @@ namespace sollaza.Services
             // The timestamp suffix makes every request URL differ, so a cached response is not
             // reused between calls.
             string url = this.Url + "?" + "limit=" + Convert.ToString(limit) + "&offset=" + Convert.ToString(offset) + "&isVideo=" + Convert.ToString(isVideo) 
-                         + "&isPremium=" + Convert.ToString(isPremium) + "?" +DateTime.Now.ToString("yyyyMMddhhmmssfff");
+                         + "&isPremium=" + Convert.ToString(isPremium) + "&" +DateTime.Now.ToString("yyyyMMddhhmmssfff");
 
             var request = new HttpRequestMessage(HttpMethod.Get, new Uri(url));
             request.Headers.Add("ff-key", "YOUR_FF_API_KEY");

@@ -11,6 +11,8 @@ namespace sollaza.Util
         private static readonly string URL_SUBDOMAIN_API = "api-rest.";
         private static readonly string URL_SUBDOMAIN_LICENSEES = "espacelicencie.";
         private static readonly string URL_SUBDOMAIN_WWW = "www.";
+        // SOLLAZA_SERVER (e.g. "http://localhost:5080/") replaces scheme + subdomain + endpoint of every address.
+        private static readonly string SERVER = System.Environment.GetEnvironmentVariable("SOLLAZA_SERVER");
 
         public static readonly string ACTION_AUTH = "www/auth";
         public static readonly string ACTION_SIGN_UP = "inscription/";
@@ -36,7 +38,7 @@ namespace sollaza.Util
 
         public static string FormUrlRestAPI(string action)
         {
-            string rawUri = URL_SCHEME + URL_SUBDOMAIN_API + URL_ENDPOINT + action;
+            string rawUri = (SERVER ?? URL_SCHEME + URL_SUBDOMAIN_API + URL_ENDPOINT) + action;
 
             return rawUri;
         }
@@ -48,11 +50,11 @@ namespace sollaza.Util
             if (isV2)
             {
                 // "?" is always added here, so the action must not already carry a query string.
-                rawUri = URL_SCHEME + URL_SUBDOMAIN_LICENSEES + URL_ENDPOINT + action + "?" + V2;
+                rawUri = (SERVER ?? URL_SCHEME + URL_SUBDOMAIN_LICENSEES + URL_ENDPOINT) + action + "?" + V2;
             }
             else
             {
-                rawUri = URL_SCHEME + URL_SUBDOMAIN_LICENSEES + URL_ENDPOINT + action;
+                rawUri = (SERVER ?? URL_SCHEME + URL_SUBDOMAIN_LICENSEES + URL_ENDPOINT) + action;
             }
 
             return rawUri;
@@ -60,7 +62,7 @@ namespace sollaza.Util
 
         public static string FormUrlWWW(string action = null)
         {
-            string rawUri = URL_SCHEME + URL_SUBDOMAIN_WWW + URL_ENDPOINT + action;
+            string rawUri = (SERVER ?? URL_SCHEME + URL_SUBDOMAIN_WWW + URL_ENDPOINT) + action;
 
             return rawUri;
         }
