@@ -15,7 +15,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace sollaza {
-	[XamlFilePath("App.xaml")]
 	public partial class App : Application {
 		#region settingskeys
 		private const string IsUserConnectedKey = "IsUserConnected";

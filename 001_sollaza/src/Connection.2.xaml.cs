@@ -183,7 +183,7 @@ namespace sollaza
                 HorizontalOptions = LayoutOptions.Fill
             };
             Grid.SetRow(connectingBtn, 0);
-            connectingBtn.Clicked += Handle_Clicked;
+            connectingBtn.Clicked += ConnectionButton_Clicked;
 
             connectingButtons.Children.Add(connectingBtn);
 
@@ -201,7 +201,7 @@ namespace sollaza
                 HorizontalOptions = LayoutOptions.Fill
             };
             Grid.SetRow(connectingHelpBtn, 1);
-            connectingHelpBtn.Clicked += Handle_Help_Actions;
+            connectingHelpBtn.Clicked += OnForgotHelpClicked;
 
             connectingButtons.Children.Add(connectingHelpBtn);
 
@@ -241,7 +241,6 @@ namespace sollaza
                     }
                 }
             };
-            connectedGridView.SetBinding(VisualElement.IsVisibleProperty, "showConnectedGrid");
 
             StackLayout logoStackView = new StackLayout()
             {
@@ -318,7 +317,7 @@ namespace sollaza
                 HorizontalOptions = LayoutOptions.Fill
             };
             Grid.SetRow(logoutBtn, 0);
-            logoutBtn.Clicked += Handle_Logout;
+            logoutBtn.Clicked += LogoutButton_Clicked;
 
             disconnectButtonView.Children.Add(logoutBtn);
 
@@ -427,49 +426,9 @@ namespace sollaza
                 SeparatorVisibility = SeparatorVisibility.Default,
                 SeparatorColor = (Color)Application.Current.Resources["GrayDarkListSeparator"]
             };
-            usersList.ItemTapped += Handle_ItemTapped;
+            usersList.ItemTapped += OnUserTapped;
 
-            DataTemplate template = new DataTemplate(() =>
-            {
-                Label clubNameLabel = new Label();
-                clubNameLabel.SetBinding(Label.TextProperty, new Binding("clubName"));
-                clubNameLabel.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
-                clubNameLabel.TextColor = (Color)Application.Current.Resources["PrincipalBlue"];
-
-                Label cellLicenceLabel = new Label();
-                cellLicenceLabel.SetBinding(Label.TextProperty, new Binding("licence"));
-                cellLicenceLabel.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
-                cellLicenceLabel.TextColor = (Color)Application.Current.Resources["PrincipalBlue"];
-
-                StackLayout clubInfosView = new StackLayout()
-                {
-                    Orientation = StackOrientation.Vertical,
-                    VerticalOptions = LayoutOptions.Center
-                };
-
-                clubInfosView.Children.Add(clubNameLabel);
-                clubInfosView.Children.Add(cellLicenceLabel);
-
-                StackLayout cellContentView = new StackLayout()
-                {
-                    Orientation = StackOrientation.Horizontal,
-                    MinimumWidthRequest = 300,
-                    VerticalOptions = LayoutOptions.Center,
-                    HeightRequest = 70,
-                    Padding = 0
-                };
-
-                cellContentView.Children.Add(clubInfosView);
-
-                var cell = new ViewCell
-                {
-                    View = cellContentView
-                };
-
-                return cell;
-            });
-
-            usersList.ItemTemplate = template;
+            usersList.ItemTemplate = new DataTemplate(CreateUserCell);
 
             historyView.Children.Add(usersList);
 

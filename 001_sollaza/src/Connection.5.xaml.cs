@@ -6,25 +6,14 @@ using XFShapeView;
 
 namespace sollaza
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class Connection : ContentPage
 	{
-		public void OnDelete(object sender, EventArgs e)
-		{
-			// CommandParameter holds the row's bound User via the "." binding on the menu item; a
-			// context without a User gives null here, which is passed on to DeleteUser as is.
-			var item = ((MenuItem)sender).CommandParameter as User;
-			Database.DeleteUser(item);
-			// The list is rebuilt after every delete so the removed account no longer shows.
-			LoadUsers();
-		}
-
 		private ViewCell CreateUserCell()
 		{
 			var cell = new ViewCell { Height = 70d };
 
 			var deleteItem = new MenuItem();
-			deleteItem.Clicked += OnDelete;
+			deleteItem.Clicked += OnDeleteUserClicked;
 			// The translation is read once, when the cell is built, so the label does not follow a
 			// later language change.
 			deleteItem.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "remove" }).ProvideValue(null);

@@ -23,6 +23,19 @@ namespace sollaza
     {
         Index,
         Level,
+        GameTypeOutHalfCard = 3,
+        GameTypeInHalfCard = 4,
+        GameType18Holes = 5,
+    }
+
+    /// <summary>
+    /// Formula stored in a friendly game's row: the server's "1" (stroke play) reads as
+    /// FormulaShotVar, any other as FormulaStrokePlay (Stableford).
+    /// </summary>
+    enum formulaSetting
+    {
+        FormulaShotVar = 1,
+        FormulaStrokePlay = 2,
     }
 
     enum buttons

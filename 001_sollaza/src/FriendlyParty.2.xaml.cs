@@ -8,7 +8,6 @@ using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 
 using sollaza.Models;
-using sollaza.Dialogs;
 using sollaza.Helpers;
 
 namespace sollaza

@@ -3,33 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using sollaza.Resx;
-using sollaza.Semaphore;
 using System.Threading.Tasks;
-using sollaza.Classement;
-using sollaza.Models.ApiProLibre;
 using sollaza.Models;
 using FormsControls;
 using sollaza.Services;
 using sollaza.Util;
-using sollaza.XFShapeRenderer;
 
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms.Xaml;
-using sollaza.Models.WS;
 namespace sollaza
 {
 	public partial class FriendlyParty : ContentPage
 	{
-		/// <summary>
-		/// Values are grouped as formula (FormulaStrokePlay, FormulaStableford), tee colour
-		/// (Color1..Color9, Color31), nine played (GameTypeOut, GameTypeIn, GameTypeTotal) and
-		/// calculation (CalculIndex, CalculLevel). nullSetting marks a setting the player has not
-		/// chosen yet. getEnumFromInt maps stored integers onto these members by explicit cases, so
-		/// reordering the enum does not change that mapping.
-		/// </summary>
-		public enum GameSettings { FormulaStrokePlay, FormulaStableford, Color1, Color2, Color3, Color4, Color5, Color6, Color7, Color8, Color9, Color31, GameTypeOut, GameTypeIn, GameTypeTotal, CalculIndex, CalculLevel, nullSetting};
-
 	    /// <summary>
 	    /// Copies tee data (hcp, dst, par) and the player's entered results into
 	    /// mGameScore.scoreMatrix, always from slot 0. For GameTypeIn, holes 10 to 18 go into slots
@@ -487,163 +473,6 @@ namespace sollaza
 		    return friendlyGamesTable;
 	    }
 
-	    /// <summary>
-	    /// Builds and saves the current user's game first, then one game per other player in
-	    /// mfriendlyGamePlayers. Each of the other players' games reuses the token and id returned
-	    /// by the first save, so the order of these steps matters.
-	    /// </summary>
-	    async Task InitFriendlyGamesData()
-	    {
-	        // Resets the score matrix before any par or level is derived from it.
-	        mGameScore.init();
-
-	        int holeLength;
-	        // 3 is the starting count passed to calculateGlobalLevel. Index calculation lowers it
-	        // to 2 below, while level calculation keeps 3.
-	        int playerCount = 3;
-	        double index = 0;
-	        int par = 0;
-            if(gameSettings[GameSettingsType.GameType] == GameSettings.GameTypeTotal || gameSettings[GameSettingsType.GameType] == GameSettings.GameTypeIn )
-            {
-                holeLength = selectedTee.t10.dst;
-                // On a nine-hole course played as In or Total, hole 10's par is doubled. For
-                // example, a par of 4 becomes 8.
-                par = mCourse.course_holes == 9 ? selectedTee.t10.par * 2 : selectedTee.t10.par;
-            }
-            else
-            {
-                holeLength = selectedTee.t1.dst;
-                par = selectedTee.t1.par;
-            }
-            _par = par;
-	        // The token and device id are cached in fields for the per-player calculations further
-	        // down.
-	        _token = App.Current.Resources["authToken"].ToString();
-	        _deviceId = DeviceInfo.deviceId();
-
-	        if (gameSettings[GameSettingsType.GameType] == GameSettings.GameTypeIn)
-	        {
-	            inDownScoresAnimation();
-	        }
-
-
-	        //calculate a global score and level
-	        var chosenPlayer = mfriendlyGamePlayers.Find(
-	            (elem) =>
-	            {
-	                return elem.uid == (App.Current as App).myProfil.mySpace.uid;
-	            }
-	            );
-
-	        // Starts with id "0". After SaveFriendlyGameAsync succeeds, mFriendlyGame.id is parsed
-	        // as the new party id.
-	        mFriendlyGame = new sollaza.Models.FriendlyGame
-	        {
-	            uid = (App.Current as App).myProfil.mySpace.uid,
-	            token = App.Current.Resources["authToken"].ToString(),
-	            id = "0",
-	            hole_number = mCourse.course_holes,
-	            device_id = DeviceInfo.deviceId()
-	        };
-	        if (gameSettings[GameSettingsType.Calcul] == GameSettings.CalculIndex)
-	        {
-	            mFriendlyGame.ehcp = chosenPlayer.ehcp;
-	        }
-	        else
-	        {
-	            mFriendlyGame.ehcp = chosenPlayer.level;
-	        }
-	        // "1" means an index calculation and "0" a level calculation. handleIndexAndLevelValue
-	        // compares against these exact strings.
-	        mFriendlyGame.ehcp_type = (gameSettings[GameSettingsType.Calcul] == GameSettings.CalculIndex) ? "1" : "0";
-	        mFriendlyGame.holeScoreJsonArray = Newtonsoft.Json.JsonConvert.SerializeObject(mGameScore.scoreMatrix);
-
-
-	        if (gameSettings[GameSettingsType.Calcul] == GameSettings.CalculIndex)
-	        {
-	            // The starting value is read from mfriendlyGamePlayers[0], not from chosenPlayer,
-	            // so which player comes first in the list affects the calculation.
-	            index = StringHelper.parseDouble(mfriendlyGamePlayers[0].ehcp);
-	            playerCount--;
-	        }
-	        else
-	        {
-	            index = StringHelper.parseDouble(mfriendlyGamePlayers[0].level);
-	        }
-
-	        // The callback overload takes the game and score by ref and passes the fixed formula
-	        // "1". The per-player call further down passes the selected formula instead.
-	        LevelCalculator.Instance.calculateGlobalLevel(ref mFriendlyGame, ref mGameScore, playerCount, gameSettings[GameSettingsType.Calcul], gameSettings[GameSettingsType.GameType], index, par, "1", MFriendlyGame_didSaveGlobalLevelCallback);
-
-	        int localPartyId = -1;
-            string masterToken ="";
-	        // On failure, localPartyId stays -1 and masterToken stays empty. The other players'
-	        // games are still built and saved with those values.
-	        bool isSuccess = await mProxy.SaveFriendlyGameAsync(mFriendlyGame);
-	        if (isSuccess)
-	        {
-	            // The token the save returned is kept as masterToken for the other players' games,
-	            // and mFriendlyGame gets the user's own auth token back.
-	            masterToken = mFriendlyGame.token;
-	            // int.Parse throws if the saved id is not an integer string.
-	            localPartyId = int.Parse(mFriendlyGame.id);
-	            mFriendlyGame.token = App.Current.Resources["authToken"].ToString();
-	            mFriendlyGame.id = localPartyId.ToString();
-	        }
-
-	        foreach (var item in mfriendlyGamePlayers)
-	        {
-	            // The first player's entry takes the user's table, relabelled with that player's
-	            // own id and token, and no second save is made for it.
-	            if (item.uid.Equals(mfriendlyGamePlayers[0].uid))
-	            {
-	                item.scores = getFriendlyGame();
-	                item.scores.id = item.id;
-	                item.scores.token = item.token;
-	                continue;
-	            }
-
-	            // Every other player's game is built from mfriendlyGamePlayers[_randPlayerIndex],
-	            // not from item. If _randPlayerIndex does not change inside this loop, each
-	            // iteration uses that same player's uid and values.
-	            FriendlyGame randPlayerGame = new FriendlyGame
-	            {
-	                uid = mfriendlyGamePlayers[_randPlayerIndex].uid,
-	                token = masterToken,
-	                id = localPartyId.ToString(),
-	                hole_number = mCourse.course_holes,
-	                device_id = DeviceInfo.deviceId()
-	            };
-
-	            if (gameSettings[GameSettingsType.Calcul] == GameSettings.CalculIndex)
-	            {
-	                randPlayerGame.ehcp = mfriendlyGamePlayers[_randPlayerIndex].ehcp;
-	                index = StringHelper.parseDouble(mfriendlyGamePlayers[_randPlayerIndex].ehcp);
-	            }
-	            else
-	            {
-	                randPlayerGame.ehcp = mfriendlyGamePlayers[_randPlayerIndex].level;
-	                index = StringHelper.parseDouble(mfriendlyGamePlayers[_randPlayerIndex].level);
-	            }
-	            randPlayerGame.ehcp_type = (gameSettings[GameSettingsType.Calcul] == GameSettings.CalculIndex) ? "1" : "0";
-	            // All players share the same score matrix as the user's.
-	            randPlayerGame.holeScoreJsonArray = Newtonsoft.Json.JsonConvert.SerializeObject(mGameScore.scoreMatrix);
-
-	            // This overload is awaited and gets the selected formula, the cached token and the
-	            // device id.
-	            await LevelCalculator.Instance.calculateGlobalLevel(randPlayerGame, mGameScore, playerCount, gameSettings[GameSettingsType.Calcul], gameSettings[GameSettingsType.GameType], index, par, gameSettings[GameSettingsType.Formula], _token, _deviceId);
-
-	            //store score with token for all other players
-	            item.scores = randPlayerGame.ToFriendlyGamesTable();
-	            item.scores.id = item.id;
-	            item.scores.token = item.token;
-
-	            //save all other players
-	            await mProxy.SaveFriendlyGameAsync(randPlayerGame);
-	        }
-	    }
-
-
 	    Dictionary<int, string> getScoreArray()
 	    {
 	        // The table index is par minus 3, so par 3, 4 and 5 map to tables 0, 1 and 2. Any
@@ -720,9 +549,9 @@ namespace sollaza
 	    /// Validates the entered scores as confirmed, then closes the score input and redraws the
 	    /// grid.
 	    /// </summary>
-	    void updateScoreAndExit()
+	    async void updateScoreAndExit()
 	    {
-	        handleScoresValidationAsync(true);
+	        await ApplyTemporaryScores(true, false);
 	        ScoreInput.IsVisible = false;
 	        handleToolbarItemDisplay();
 	        fillGrid();
@@ -732,9 +561,9 @@ namespace sollaza
 	    /// The same close-and-redraw sequence as updateScoreAndExit, except that validation is
 	    /// called with false.
 	    /// </summary>
-	    void exitInpuScoreScreen()
+	    async void exitInpuScoreScreen()
 	    {
-	        handleScoresValidationAsync(false);
+	        await ApplyTemporaryScores(false, false);
 	        ScoreInput.IsVisible = false;
 	        handleToolbarItemDisplay();
 	        fillGrid();
@@ -921,18 +750,6 @@ namespace sollaza
 				default: return GameSettings.nullSetting;
 			}
 		}
-		async void Handle_Settings(object sender, EventArgs e)
-	    {
-	        Button objButton = (Button)sender;
-
-			// The flag is true only while LoadGameSetting runs, so InitGameSettings does not
-			// overwrite the time picker during an edit.
-			_isEditingGame = true;
-	        await LoadGameSetting();
-	        _isEditingGame = false;
-			(Resources["SettingsAnimation"] as Storyboard).Begin();
-	    }
-
 	    /// <summary>
 	    /// Clears every tee button's highlight, then selects the tapped one. Every child of
 	    /// DepartureGrid must be a Button, or the cast throws.

@@ -5,13 +5,10 @@ using Newtonsoft.Json;
 using sollaza.Models;
 using Xamarin.Forms;
 using PCLStorage;
-using sollaza.Date;
 using SkiaSharp;
 using sollaza.Helpers;
 using sollaza.Utils;
 using sollaza.Util;
-using sollaza.Tab.Help;
-using sollaza.Models.API;
 using System.Threading.Tasks;
 
 namespace sollaza
@@ -67,34 +64,9 @@ namespace sollaza
         /// This runs when the time picker loses focus, so it is the last step of the date, then
         /// time, chain started by the date button.
         /// </summary>
-        async void Handle_TimeSelection(object sender, FocusEventArgs e)
+        void Handle_TimeSelection(object sender, FocusEventArgs e)
         {
-            // date format
-            putStringDateInButtonSettings(datePicker.Date, timePicker.Time);
-
-            // change visibility
-            ScoreInput.IsVisible = true;
-            SettingsInput.IsVisible = false;
-            DepartureGrid.IsVisible = false;
-            // Passing true for isInitializingBruts skips the stroke allocation, because the scores
-            // are not complete yet at this point.
-            await handleScoresValidationAsync(true, true);
-            // gameSettings is expected to end with four entries. The counts below map to the
-            // settings still missing, with the date and tee counted as already chosen.
-            if (gameSettings.Count == 1)
-            {
-                await DisplayAlert(null, "Sélectionnez la formule et le calcul", "Ok");
-            }
-            else if (gameSettings.Count == 2)
-            {
-                await DisplayAlert(null, "Sélectionnez la formule", "Ok");
-            }
-            else if (gameSettings.Count == 3)
-            {
-                await DisplayAlert(null, "Sélectionnez le calcul", "Ok");
-            }
-
-            handleToolbarItemDisplay();
+            AcceptDateSelect_Clicked(sender, e);
         }
 
         /// <summary>
@@ -158,61 +130,6 @@ namespace sollaza
             // is passed on to Handle_SettingsColor.
             var chipColor = DepartureGrid.Children.Where(x => x.ClassId.Equals(selectedTee.tee_number.ToString())).FirstOrDefault();
             Handle_SettingsColor((Button)chipColor, null);
-        }
-
-        /// <summary>
-        /// doIt decides whether an incomplete configuration, once the player confirms, discards the
-        /// round and leaves the page. With false the player is only asked.
-        /// </summary>
-        private async Task handleScoresValidationAsync(bool doIt = true, bool isInitializingBruts = false)
-        {
-            // testing if we have mandatory data and settings
-            if (gameSettings.Count != 4)
-            {
-                // confirme action with dev
-                var answer = await DisplayAlert("Attention", $"Vous n'avez pas renseigné tous les paramètres.Voulez-vous quitter le match? Les scores ne seront pas sauvegardés.", "Oui", "Non");
-                // The game table is deleted only when the caller allows it and the player answers
-                // "Oui".
-                if (doIt && answer)
-                {
-                    gameSettings = new Dictionary<GameSettingsType, GameSettings>();
-                    friendlyGamesTable.Delete();
-                    // quit page
-                    await leaveFriendlyPartyContentPage();
-                }
-                return;
-            }
-
-            // verify if all score input are cheked
-            bool check = true;
-            // Only ScoreGridHeader children are checked. A single unchecked header blocks
-            // validation.
-            foreach (ScoreGridHeader v in ((IEnumerable<View>)mGameScore.scoreGridInput.Children).OfType<ScoreGridHeader>().ToList())
-            {
-                if (!v.isChecked())
-                {
-                    check = false;
-                }
-            }
-
-            // check score
-            if (!check)
-            {
-                await DisplayAlert(null, "Veuillez renseigner tous les scores avant de valider", "Ok");
-                return;
-            }
-            else
-            {
-                // The received strokes are reallocated only on a real validation. Otherwise they
-                // would be added again on each pass through this method.
-                if (!isInitializingBruts)
-                {
-                    initGlobalVar();
-                    initReceivedValues();
-                }
-                // calcul des bruts, brut_aller, brut_retour, net, net_aller, net_retour
-                initializeValues();
-            }
         }
 
         //----------------------------------Calcul---------------------------------
@@ -551,237 +468,15 @@ namespace sollaza
                 // navigate.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await saveFriendlyPartyAsync();
+                    await saveGameToLocalDb(true);
                 });
             }
             else if (action == toolbarItemAction.Reset)
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await resetGameAsync();
+                    await OnResetGameButtonClicked(null, null);
                 });
-            }
-        }
-
-        /// <summary>
-        /// The round is saved only if validation leaves all four settings in place. Validation can
-        /// also clear them and leave the page.
-        /// </summary>
-        private async Task saveFriendlyPartyAsync(bool leaveContentPage = true)
-        {
-            await handleScoresValidationAsync();
-            if (gameSettings.Count == 4)
-            {
-                Error _errorTemp = new Error(this.GetType().Name + ".saveFriendlyPartyAsync");
-                FFListenerService.getInstance().pushError(_errorTemp);
-
-                // save game in data
-                if (mGameScore != null)
-                {
-                    // The end date, to the minute, is the key used to find a round already stored.
-                    // Two saves within the same minute update one entry and do not add a second.
-                    mGameScore.endDate = DateTime.Now.ToString("dd/MM/yyyy hh:mm");
-                    // save calcul
-                    mGameScore.calcul = getEnumFromInt(friendlyGamesTable.calcul);
-                    mGameScore.formula = getEnumFromInt(friendlyGamesTable.formula);
-                    mGameScore.gameType = getEnumFromInt(friendlyGamesTable.gameType);
-
-                    //------------------------Local save---------------------------
-
-                    // we keep this for a improbable error
-                    var user = Application.Current as App;
-                    // The access token is stored as the local user id before gameLocal is
-                    // null-checked on the next line.
-                    user.gameLocal.userId = user.userToken.access_token;
-
-                    if (user.gameLocal != null && user.gameLocal.currentFriendlyGame != null)
-                    {
-                        // we get the rounds
-                        var tempFriendlyGame = user.gameLocal.currentFriendlyGame;
-
-                        int? id = null;
-                        Boolean isAdded = true;
-                        if (tempFriendlyGame.shareScores != null)
-                        {
-                            // we want to add one time at the date
-                            isAdded = tempFriendlyGame.shareScores.FindAll(x => x.endDate.Equals(mGameScore.endDate)).Count >= 1;
-                            id = tempFriendlyGame.shareScores.FindAll(x => x.endDate.Equals(mGameScore.endDate)).Select(x => x.id).FirstOrDefault();
-                        }
-                        if (mGameScore != null && mGameScore.gameType == mGameScore.gameType && !isAdded)
-                        {
-                            // A new round is added only when the course name resolves to a server
-                            // course id, which is anything other than -1. R2 uses the men's SSS
-                            // and slope values of both nines.
-                            if (TestCgetServerCourseIdByName(_myCourse.course_name) != -1)
-                            {
-                                mGameScore.metricsR2 = sollaza.GolfLibrary.golfTools.getR2(mGameScore, selectedTee.par_aller, selectedTee.par_retour,
-                                                                                    selectedTee.sss_hom_aller, selectedTee.sss_hom_retour, selectedTee.slp_hom_aller, selectedTee.slp_hom_retour);
-                                mGameScore.courseId = tempFriendlyGame.courseId;
-                                mGameScore.course_name = tempFriendlyGame.course_name;
-                                mGameScore.courseAdress = tempFriendlyGame.courseAdress;
-                                // we add the game to local part
-                                tempFriendlyGame.shareScores.Add(mGameScore);
-                            }
-                        }
-                        else if (isAdded)
-                        {
-                            // update game if already exist
-                            if (id != null)
-                            {
-                                // update the endDate if already exist with the endDate
-                                ((List<GameScore>)tempFriendlyGame.shareScores)[(int)id].endDate = mGameScore.endDate;
-
-                                // update the scores if already exist with the endDate
-                                ((List<GameScore>)tempFriendlyGame.shareScores)[(int)id].scoreMatrix = mGameScore.scoreMatrix;
-                                ((List<GameScore>)tempFriendlyGame.shareScores)[(int)id].scoreGridInput = mGameScore.scoreGridInput;
-
-                                // update local game and save game in loca file
-                                user.gameLocal.currentFriendlyGame = tempFriendlyGame;
-                                // save in local data the game -->
-                                user.myLocalDb.updateGameLocal(user.gameLocal);
-                                //  save date locally 
-                                user.myLocalDb.updateLastSyncDateTime(user.userToken.access_token,
-                                    tempFriendlyGame.idFriendlyGame,
-                                    user.gameLocal.lastSyncDateTime);
-                            }
-                        }
-
-                        // reset game
-                        gameSettings = new Dictionary<GameSettingsType, GameSettings>();
-                    }
-
-                    //------------------------Local save---------------------------
-                    // save date locally 
-                    user.myLocalDb.updateLastSyncDateTimeFriendly(user.userToken.access_token,
-                        user.gameLocal.lastSyncDateTimeFriendly,
-                        user.gameLocal.currentFriendlyGame.lastSyncDateTime);
-                    // The game is written to the local JSON file before the API call, so it is
-                    // kept even if sending fails.
-                    user.writeLocalStrokeplayGamesAsJSon(user.gameLocal.currentFriendlyGame, user.userToken.access_token);
-
-                    // we need to sent the game to the API
-                    APIResult apiResult = await SollaZaAPI.sendFriendlyPartyAsync(user.userToken, user.gameLocal.currentFriendlyGame);
-
-                    // The sauvegardeId is stored and the file rewritten only when the server
-                    // confirms the save and returns an id.
-                    if (apiResult.sendIsOk && apiResult.apiAnswer != null && apiResult.apiAnswer.sauvegardeId != null)
-                    {
-                        // save the sauvegardeId
-                        user.gameLocal.currentFriendlyGame.sauvegardeId = apiResult.apiAnswer.sauvegardeId;
-                        // save all in local file -->
-                        user.writeLocalStrokeplayGamesAsJSon(user.gameLocal.currentFriendlyGame, user.userToken.access_token);
-                    }
-
-                    // update UI Top Page 
-                    ProfilPage parent = (ProfilPage)this.Parent.Parent;
-                    // The parent page is reached through two Parent levels, so this page must stay
-                    // nested in that order under a ProfilPage.
-                    parent.updateTopPageProfil(3, user.gameLocal.currentFriendlyGame.shareScores);
-                }
-                if (leaveContentPage)
-                {
-                    // quit page
-                    await leaveFriendlyPartyContentPage();
-                }
-            }
-        }
-
-        private async Task resetGameAsync()
-        {
-            // confirme action with dev
-            var answer = await DisplayAlert("Attention", $"Cette action va supprimer tous les scores de la partie amicale, êtes vous sur ?", "Oui", "Non");
-            if (answer)
-            {
-                // Resetting builds a new GameScore for the saved tee. Its index, or its level,
-                // comes from friendlyGamesTable depending on the saved calculation.
-                mGameScore = new GameScore(Int32.Parse(friendlyGamesTable.idTee), newGame: true);
-                // get equipment selected
-                selectedTee = _courseTees.FirstOrDefault(x => x.tee_number == Int32.Parse(friendlyGamesTable.idTee));
-                // re-init index or level
-                _indexOrLevel = (getEnumFromInt(friendlyGamesTable.calcul) == GameSettings.CalculIndex)
-                                                                                 ? StringHelper.parseFloat(friendlyGamesTable.index)
-                                                                                 : Int32.Parse(friendlyGamesTable.golfLevel);
-                Grid storeRankingGrid = mGameScore.generateScoreTable(selectedTee.tee_number, (int)_indexOrLevel, selectedTee.tee_tee_site_id);
-                // put settings value
-                btnSettingsDate.Text = friendlyGamesTable.date;
-                // The score grid goes into the StackLayout whose ClassId is "test1". It must
-                // exist, or the Clear call throws NullReferenceException.
-                StackLayout test1 = ScoreInput.Children.Where(x => x.GetType() == typeof(StackLayout))
-                                    .FirstOrDefault(x => x.ClassId.Equals("test1")) as StackLayout;
-                test1.Children.Clear();
-                test1.Children.Add(mGameScore.scoreGridInput);
-                // store ranking grid
-                // parse int to int?
-                _myCourse.CourseId = Int32.Parse(_myCourse.course_id);
-                generateLocalRankingScoreCourseTab((int)_myCourse.CourseId);
-                // reset game
-                gameSettings = new Dictionary<GameSettingsType, GameSettings>();
-
-                // save game
-                friendlyGamesTable.Save();
-            }
-        }
-
-        /// <summary>
-        /// The settings are cleared before popping, so the page's own state is reset before the
-        /// profile header refreshes.
-        /// </summary>
-        private async Task leaveFriendlyPartyContentPage()
-        {
-            // reset game
-            gameSettings = new Dictionary<GameSettingsType, GameSettings>();
-
-            await Navigation.PopAsync();
-            ((ProfilPage)Parent.Parent).updateTopPageProfil();
-        }
-
-        protected async override void OnAppearing()
-        {
-            switch (friendlyState)
-            {
-                // state is not save (when the dev go back to previously page), we need to check if all is valide
-                case friendlyState.NotSave:
-                    handleToolbarItemDisplay();
-
-                    // init toolbar 
-                    ((MasterPage)Application.Current.MainPage).initNavBarIem();
-
-                    // loading makes the first appearance load the current date and time and the
-                    // saved settings once. Later appearances leave the pickers as they are.
-                    if (loading)
-                    {
-                        // handle touch tap
-                        ((MasterPage)Application.Current.MainPage).activeGesture();
-
-                        // load time picker
-                        datePicker.Date = DateTime.Now;
-                        timePicker.Time = DateTime.Now.TimeOfDay;
-
-                        // load previous settings
-                        selectSettingsBtn();
-
-                        loading = false;
-                        break;
-                    }
-                    break;
-                case friendlyState.Save:
-                    // display button
-                    handleToolbarItemDisplay();
-
-                    // account differents component
-                    ProfilPage parent = (ProfilPage)this.Parent.Parent;
-                    parent.NavBar.displayIndicator(parent.indicatorPageGlobal);
-                    // init indicator goTo to 0 when the page is to global and to 1 when it's to friendly
-                    ((ProfilPage)((MasterPage)Application.Current.MainPage).Detail.Navigation.NavigationStack[0]).NavBar.initIndicatorePostionFriendlyGlobal();
-
-                    // load previous settings
-                    selectSettingsBtn();
-
-                    // hide gesture
-                    ((MasterPage)Application.Current.MainPage).disableGesture();
-                    break;
-                default:
-                    break;
             }
         }
 

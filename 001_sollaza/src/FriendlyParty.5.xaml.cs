@@ -7,12 +7,10 @@ using sollaza.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using sollaza.Services;
-using sollaza.themeEdit;
 using sollaza.Utils;
 using sollaza.Resx;
 using PCLStorage;
 using sollaza.theme;
-using sollaza.themetable;
 
 namespace sollaza
 {

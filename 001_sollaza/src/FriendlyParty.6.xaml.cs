@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using sollaza.Models;
+using sollaza.Persistence;
 using SkiaSharp;
 using SkiaSharp.Views;
 using SkiaSharp.Views.Forms;
@@ -16,6 +19,28 @@ namespace sollaza
 {
 	public partial class FriendlyParty : ContentPage
 	{
+		Course mCourse, mOriginalCourse;
+		// Null for a new game; the server's game when one is reopened.
+		FriendlyGames mFriendlyGame;
+		GameScore mGameScore;
+		Tees selectedTee;
+		Dictionary<GameSettingsType, GameSettings> gameSettings;
+		FriendlyGamesTable friendlyGamesTable;
+		FriendlyGamesEntity friendlyGamesEntity;
+		DateTime friendlyPartyDate;
+		bool isSettingsInitialized, _isEditingGame, isResetingParty, _isMale;
+		Color initialColor;
+		int nbHoles;
+		// Putts cap; also hole 16's index and the stored value of the index calculation.
+		const int nbMaxPutt = 15;
+		List<Dictionary<int, string>> listScoreTable;
+		Dictionary<int, int> temporaryGamePutts, temporaryGameScore, temporaryGameNet;
+		int actualHole, actualScoreIndex, actualPuttValue;
+		List<Label> scoreLabels, puttsLabels, netLabels;
+		int _par;
+		double _slope, _sss, _indexOrLevel;
+		FriendlyGamesPost mFriendlyGamePost;
+
 		/// <summary>
 		/// Color31 jumps to 31, so the values are not contiguous.
 		/// </summary>
@@ -49,35 +74,6 @@ namespace sollaza
 			Calcul=3
 		};
 
-		async void OnAppearing()
-		{
-			this.SuspendLayout();
-			
-			// Initialization runs only while isSettingsInitialized is false, so later appearances
-			// keep the current game instead of reloading it.
-			if (! isSettingsInitialized)
-			{
-				await InitFriendlyGamesData();
-
-				// When the settings form is hidden, a game is expected; any failure while
-				// restoring it falls back to showing the form.
-				if (!SettingsInput.IsVisible)
-				{
-					try
-					{
-						selectSettingsBtn();
-						InitFriendlyParty(true);
-
-					}
-					catch
-					{
-						ChangeSettingsInputVisibility(true);
-					}
-				}
-			}
-
-		}
-
 		async void displayUnknownError()
 		{
 			await DisplayAlert(AppResources.warning, AppResources.unexpectedErrorReceivedShoots, AppResources.ok);
@@ -85,15 +81,12 @@ namespace sollaza
 
 		async void save()
 		{
-			await saveFriendlyPartyAsync(true);
+			await saveGameToLocalDb(true);
 		}
 
-		/// <summary>
-		/// resetGameAsync is not awaited, so this returns before the reset finishes.
-		/// </summary>
 		async void reset()
 		{
-			resetGameAsync();
+			await OnResetGameButtonClicked(null, null);
 		}
 
 	}

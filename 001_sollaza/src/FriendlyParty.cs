@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using sollaza.Selectors;
-using sollaza.Cells;
 using sollaza.Models;
 using sollaza.Utils;
 using sollaza.Resx;
@@ -17,8 +15,6 @@ using Plugin.Messaging;
 using Newtonsoft.Json;
 using System.Globalization;
 using Plugin.Connectivity;
-using sollaza.Delegates;
-using sollaza.Custom_Renderer;
 using XFShapeView;
 
 namespace sollaza
@@ -158,6 +154,20 @@ namespace sollaza
                     ChangeSettingsInputVisibility(true);
                 }
 
+                // When the settings form is hidden, a game is expected; any failure while
+                // restoring it falls back to showing the form.
+                if (!SettingsInput.IsVisible)
+                {
+                    try
+                    {
+                        selectSettingsBtn();
+                        InitFriendlyParty(true);
+                    }
+                    catch
+                    {
+                        ChangeSettingsInputVisibility(true);
+                    }
+                }
             }
 
         }

@@ -114,7 +114,7 @@ namespace sollaza
 			// Only stroke play validates the scores at load time.
 			if (gameSettings[GameSettingsType.Formula] == GameSettings.FormulaStrokePlay)
 			{
-				handleScoresValidationAsync(true, true);
+				ApplyTemporaryScores(true, true);
 			}
 
 			// The grid is filled after validation so that it shows the validated values.
