@@ -81,6 +81,9 @@ namespace sollaza {
 				for (int i = 89; i < 100; i++) {
 					gridHoleColumns.Children.RemoveAt(49);
 				}
+				for (int i = 109; i < 120; i++) {
+					gridHoleColumns.Children.RemoveAt(59);
+				}
 				// The total cells are put back in column 9, right after the nine remaining hole
 				// columns.
 				gridHoleColumns.Children.Add(holeLayoutTotal, 9, 0);
@@ -395,7 +398,7 @@ namespace sollaza {
 		}
 
 		int GetCoupRecu(double slope, double sss, int par) {
-			MySpace Parameters = (App.Current as App).myProfil?.mySpace;
+			Models.MySpace Parameters = (App.Current as App).myProfil?.mySpace;
 			double vindex;
 			string ind = Parameters == null || string.IsNullOrEmpty(Parameters.ehcp) ? string.Empty : Parameters.ehcp;
 			// The decimal point is swapped for a comma before parsing, so the parse relies on a

@@ -375,7 +375,7 @@ namespace sollaza
 	    /// </summary>
 	    void handleIndexAndLevelValue()
 	    {
-	        MySpace myspace = (App.Current as App).myProfil.mySpace;
+	        Models.MySpace myspace = (App.Current as App).myProfil.mySpace;
 
 	        //Index valeur binding
 	        var index = string.IsNullOrEmpty(myspace.ehcp) ? string.Empty : myspace.ehcp;

@@ -57,7 +57,7 @@ namespace sollaza
 			InitializeComponent();
 			// Each page instance subscribes here and passes itself and its page name, so the
 			// app-level handler knows which page to update when the network state changes.
-			CrossConnectivity.Current.ConnectivityChanged += (sender, e) => ((Application.Current as App).ViewsCurrentConnectivityChanged(sender, e, this, pageName.MyFriendlyGamePage.ToString()));
+			CrossConnectivity.Current.ConnectivityChanged += (sender, e) => (Application.Current as App).ViewsCurrentConnectivityChanged(sender, e, this, pageName.MyFriendlyGamePage.ToString());
 		}
 
 		protected override void OnAppearing()

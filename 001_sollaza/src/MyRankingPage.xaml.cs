@@ -54,7 +54,7 @@ namespace sollaza
         /// </summary>
         async void fillScreen()
         {
-            MySpace mySpace = (Xamarin.Forms.Application.Current as App).myProfil.mySpace;
+            Models.MySpace mySpace = (Xamarin.Forms.Application.Current as App).myProfil.mySpace;
             if (mySpace != null)
             {
                 // Order here is display order; the ad row sits fourth, after the national, league

@@ -29,7 +29,7 @@ namespace sollaza
 
         private  void displayList()
         {
-            Profil profil = ((Xamarin.Forms.Application.Current as App).myProfil);
+            MyProfil profil = ((Xamarin.Forms.Application.Current as App).myProfil);
             List<GolfResult> results = profil.myResults;
             
 

@@ -24,7 +24,7 @@ namespace sollaza.MarkupExtensions
 
             // Passing a null assembly leaves the choice of the assembly holding the embedded
             // resource to Xamarin.Forms.
-            return ImageSource.FromResource(ResourceId, null);
+            return ImageSource.FromResource(ResourceId, (System.Reflection.Assembly)null);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace sollaza.Services
         /// Returns the member's personal space, or null when the call fails or results is empty;
         /// unlike the settings client, exceptions are not caught and reach the caller.
         /// </summary>
-        public async Task<MySpace> getMySpace()
+        public async Task<Models.MySpace> getMySpace()
         {
             App currentApp = (Application.Current as App);
             var request = new HttpRequestMessage(HttpMethod.Get, new Uri(Url));
@@ -59,7 +59,7 @@ namespace sollaza.Services
         {
             public int nbFound { get; set; }
             public double lastUpdate { get; set; }
-            public List<MySpace> results { get; set; }
+            public List<Models.MySpace> results { get; set; }
         }
 
     }
