@@ -4,6 +4,8 @@ using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms;
 using sollaza.Droid;
 
+[assembly: ExportRenderer(typeof(sollaza.AdControlView), typeof(sollaza.Droid.AdmobRenderer))]
+
 namespace sollaza.Droid
 {
     public class AdmobRenderer : ViewRenderer<AdControlView, Android.Gms.Ads.AdView>

@@ -7,6 +7,8 @@ using ZXing;
 using ZXing.Common;
 using ZXing.Mobile;
 
+[assembly: Xamarin.Forms.Dependency(typeof(sollaza.Droid.BarcodeService))]
+
 namespace sollaza.Droid
 {
     public class BarcodeService : IBarcodeInterface

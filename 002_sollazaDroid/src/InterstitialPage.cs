@@ -5,6 +5,8 @@ using Xamarin.Forms;
 using sollaza.Helpers;
 using System;
 
+[assembly: ExportRenderer(typeof(sollaza.InterstitialPage), typeof(sollaza.Droid.InterstitialPage))]
+
 
 namespace sollaza.Droid
 {

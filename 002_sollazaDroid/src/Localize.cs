@@ -4,6 +4,8 @@ using System.Threading;
 using Java.Util;
 using sollaza.Helpers;
 
+[assembly: Xamarin.Forms.Dependency(typeof(sollaza.Droid.Localize))]
+
 namespace sollaza.Droid
 {
     public class Localize : ILocalize

@@ -10,6 +10,8 @@ using Exception = System.Exception;
 using File = System.IO.File;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(sollaza.Droid.LocationService))]
+
 namespace sollaza.Droid
 {
     public class LocationService : ILocationInterface

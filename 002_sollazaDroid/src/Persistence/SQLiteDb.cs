@@ -3,6 +3,8 @@ using System.IO;
 using sollaza.Persistence;
 using SQLite;
 
+[assembly: Xamarin.Forms.Dependency(typeof(sollaza.Droid.Persistence.SQLiteDb))]
+
 namespace sollaza.Droid.Persistence
 {
     public class SQLiteDb : ISQLiteDb

@@ -10,6 +10,8 @@ using Android.Widget;
 using Android.Net;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(sollaza.Droid.Services.OpenAppService))]
+
 namespace sollaza.Droid.Services
 {
 	public class OpenAppService :  Activity, IOpenApp
