@@ -167,11 +167,25 @@ namespace Xamarin.Forms.Platform.Android
 
 		public Color GetNamedColor(string name) => Color.Default;
 		public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
-		public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+		public IIsolatedStorageFile GetUserStoreForApplication() => new PhoneStorage();
 		public void OpenUriAction(Uri uri) => Phone.Print("opened " + uri);
 		public void StartTimer(TimeSpan interval, Func<bool> callback) => Phone.StartTimer(interval, callback);
 		public void QuitApplication() => Phone.Print("app closed");
 		public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
+	}
+
+	/// <summary>The app's own storage (Forms' image cache): the data folder's cache/.</summary>
+	class PhoneStorage : IIsolatedStorageFile
+	{
+		static string Full(string path) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "cache", path);
+
+		public Task CreateDirectoryAsync(string path) { Directory.CreateDirectory(Full(path)); return Task.CompletedTask; }
+		public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+		public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+		public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult((DateTimeOffset)File.GetLastWriteTimeUtc(Full(path)));
+		public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+		public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+			Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
 	}
 
 	class PhoneTicker : Ticker

@@ -32,7 +32,7 @@ namespace Xamarin.Forms.Platform.Android
 
 		static readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
 		static Thread uiThread;
-		static int pending, httpInFlight;
+		static int pending, httpInFlight, idleWorkers;
 		static long lastActivity;
 		static readonly StringWriter output = new StringWriter();
 
@@ -126,16 +126,17 @@ namespace Xamarin.Forms.Platform.Android
 		public static void WaitIdle(int quietMs = 300, int maxMs = 30000)
 		{
 			var watch = Stopwatch.StartNew();
-			long work = ThreadPool.CompletedWorkItemCount;
+			int own = Math.Max(idleWorkers, Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
 			while (watch.ElapsedMilliseconds < maxMs)
 			{
 				// Background work (the app's database and web calls) also keeps the phone busy.
-				long done = ThreadPool.CompletedWorkItemCount;
-				if (done != work || ThreadPool.PendingWorkItemCount > 0) { work = done; Interlocked.Exchange(ref lastActivity, Stopwatch.GetTimestamp()); }
+				ThreadPool.GetMaxThreads(out int max, out _);
+				ThreadPool.GetAvailableThreads(out int available, out _);
+				if (max - available > own || ThreadPool.PendingWorkItemCount > 0) Interlocked.Exchange(ref lastActivity, Stopwatch.GetTimestamp());
 				long quiet = (Stopwatch.GetTimestamp() - Interlocked.Read(ref lastActivity)) * 1000 / Stopwatch.Frequency;
 				if (Volatile.Read(ref pending) == 0 && Volatile.Read(ref httpInFlight) == 0 && quiet >= quietMs)
 					return;
-				Thread.Sleep(20);
+				Thread.Sleep(10);
 			}
 		}
 
@@ -183,6 +184,11 @@ namespace Xamarin.Forms.Platform.Android
 				uiThread = new Thread(Loop) { IsBackground = true, Name = "UI" };
 				uiThread.Start();
 			}
+
+			// Pool threads the host keeps busy before the app runs (a test runner's) are not the app's work.
+			ThreadPool.GetMaxThreads(out int max, out _);
+			ThreadPool.GetAvailableThreads(out int available, out _);
+			idleWorkers = max - available;
 
 			var launcher = androidApp.GetTypes().First(t => t.GetCustomAttribute<global::Android.App.ActivityAttribute>()?.MainLauncher == true);
 			App = null;
