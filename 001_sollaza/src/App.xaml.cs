@@ -77,7 +77,7 @@ namespace sollaza {
 		/// </summary>
 		public async Task FetchUserProfil()
 		{
-			await Task.Factory.StartNew(async () =>
+			await Task.Run(async () =>
 				{
 					if (CrossConnectivity.Current.IsConnected && isUserConnected) {
 						try {

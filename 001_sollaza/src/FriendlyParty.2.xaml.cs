@@ -131,9 +131,9 @@ namespace sollaza
                 holeHcpTotal.Text = " ";
                 holeDstTotal.Text = mGameScore.scoreMatrix.ToList().Where(x => x.id < 9).Sum(x => x.dst).ToString();
 
-                // On a 9-hole round the columns for holes 10 to 18 are not filled. They get
-                // collapsed so they do not show up as empty space in the scroller.
-                hideUselessScrollColumns();
+                // On a 9-hole round the columns for holes 10 to 18 are not filled. They are
+                // removed so they do not show up as empty space in the scroller.
+                RemoveBackNineColumns();
             }
 
             foreach (var item in gridHoleColumns.ColumnDefinitions)

@@ -416,8 +416,8 @@ namespace sollaza
 	        }
 	        
 	        
-	        // ehcp_type "1" marks a game computed as an index and "0" a game computed as a level,
-	        // matching what InitFriendlyGamesData writes. This condition is true when the stored
+	        // ehcp_type "1" marks a game computed as an index and "0" a game computed as a level.
+	        // This condition is true when the stored
 	        // game was computed the other way from the current setting, and then the profile
 	        // values are shown instead of the game's.
 	        if ((gameSettings[GameSettingsType.Calcul] == GameSettings.CalculIndex && !mFriendlyGame.ehcp_type.Equals("0"))||
@@ -700,6 +700,8 @@ namespace sollaza
 
 			sollaza.Util.FavoritesHelper.initFavoriteImage(ImageLike, mCourse.club_id, mCourse.course_id);
 
+	        // InitGameSettings runs again on reset: one tap must toggle the favourite once.
+	        ImageLike.GestureRecognizers.Clear();
 	        ImageLike.GestureRecognizers.Add(sollaza.Util.FavoritesHelper.favoriteImageTouchAction(ImageLike, mCourse.club_id, mCourse.course_id));
 			(App.Current as App).blockMasterPageGesture();
 	    }

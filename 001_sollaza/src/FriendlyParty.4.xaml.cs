@@ -149,11 +149,11 @@ namespace sollaza
             // initialisation slope, par,...
             if (gameSettings[GameSettingsType.GameType] == GameSettings.GameTypeIn)
             {
-                _par = selectedTee.par_aller;
+                _par = selectedTee.par_retour;
             }
             else if (gameSettings[GameSettingsType.GameType] == GameSettings.GameTypeOut)
             {
-                _par = selectedTee.par_retour;
+                _par = selectedTee.par_aller;
             }
             else if (gameSettings[GameSettingsType.GameType] == GameSettings.GameTypeTotal)
             {

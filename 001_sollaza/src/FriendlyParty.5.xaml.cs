@@ -221,11 +221,16 @@ namespace sollaza
 
 
 		/// <summary>
-		/// The modal is popped before the detail page is replaced, so the round list shows under
-		/// the closed page.
+		/// The page is closed the way it was opened: with the golf card's modal when a new game
+		/// started there, else popped from the list's navigation. Then the detail page is replaced,
+		/// so the round list shows under the closed page.
 		/// </summary>
 		public async Task leaveFriendlyPartyContentPage() {
-			await Navigation.PopModalAsync();
+			var topModal = Navigation.ModalStack.LastOrDefault() as NavigationPage;
+			if (topModal != null && topModal.Navigation.NavigationStack.Contains(this))
+				await Navigation.PopModalAsync();
+			else
+				await Navigation.PopAsync();
 			var myApp = Xamarin.Forms.Application.Current as App; 
 			try {
 				// Replacing the detail page is allowed to fail without stopping the close. The

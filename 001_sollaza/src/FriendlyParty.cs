@@ -41,8 +41,8 @@ namespace sollaza
                 friendlyGamesTable = new FriendlyGamesTable
                 {
                     friendlyGame_id = game_id,
-                    course_id = mCourse.club_id,
-                    club_id = mCourse.course_id,
+                    course_id = mCourse.course_id,
+                    club_id = mCourse.club_id,
                     party_dt = friendlyPartyDate.ToString(),
                     calcul = 0,
                     formula = 0,
@@ -78,11 +78,11 @@ namespace sollaza
                             {
                                 friendlyGamesTable.gameType = (int)gameType.GameType18Holes;
                             }
-                            else if (mFriendlyGame.hole_played == "1")
+                            else if (mFriendlyGame.hole_played == "9A")
                             {
                                 friendlyGamesTable.gameType = (int)gameType.GameTypeOutHalfCard;
                             }
-                            else if (mFriendlyGame.hole_played == "2")
+                            else if (mFriendlyGame.hole_played == "9R")
                             {
                                 friendlyGamesTable.gameType = (int)gameType.GameTypeInHalfCard;
                             }

@@ -432,22 +432,22 @@ namespace sollaza
 				int chk = par - mGameScore.score(hole);
 				if (chk <= -3)
 				{
-					sv.Color = (Color)Application.Current.Resources["BogeyScoreColor"];
-					sv.BorderColor = (Color)Application.Current.Resources["BogeyScoreColor"];
+					sv.Color = (Color)Application.Current.Resources["DoubleBogeyScoreColor"];
+					sv.BorderColor = (Color)Application.Current.Resources["DoubleBogeyScoreColor"];
 					score.TextColor = (Color)Application.Current.Resources["WhiteTextScoreColor"];
 					sv.ShapeType = XFShapeView.ShapeType.Box;
 				}
 				else if (chk == -2)
 				{
-					sv.Color = (Color)Application.Current.Resources["BogeyScoreColor"];
-					sv.BorderColor = (Color)Application.Current.Resources["BogeyScoreColor"];
+					sv.Color = (Color)Application.Current.Resources["DoubleBogeyScoreColor"];
+					sv.BorderColor = (Color)Application.Current.Resources["DoubleBogeyScoreColor"];
 					score.TextColor = (Color)Application.Current.Resources["WhiteTextScoreColor"];
 					sv.ShapeType = XFShapeView.ShapeType.Box;
 				}
 				else if (chk == -1)
 				{
-					sv.Color = (Color)Application.Current.Resources["DoubleBogeyScoreColor"];
-					sv.BorderColor = (Color)Application.Current.Resources["DoubleBogeyScoreColor"];
+					sv.Color = (Color)Application.Current.Resources["BogeyScoreColor"];
+					sv.BorderColor = (Color)Application.Current.Resources["BogeyScoreColor"];
 					score.TextColor = (Color)Application.Current.Resources["WhiteTextScoreColor"];
 					sv.ShapeType = XFShapeView.ShapeType.Box;
 				}

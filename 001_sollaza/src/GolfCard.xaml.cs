@@ -160,7 +160,8 @@ namespace sollaza
 
             this.CoursesListView.BindingContext = _golf.courses;
 
-            foreach (var c in listCourses)
+            // A club stored without courses holds the text "null", which reads back as no list.
+            foreach (var c in listCourses ?? new List<GolfCourse>())
             {
                 // Labels are rewritten once here, e.g. "Blue" with 18 holes becomes "Blue - 18"
                 // followed by the short hole suffix.
@@ -204,9 +205,9 @@ namespace sollaza
             TapGestureRecognizer GPSButtonTapGestureRecognizer = new TapGestureRecognizer();
             GPSButtonTapGestureRecognizer.Tapped += (s, e) =>
             {
-                // The map is opened only when a gps payload exists, since showMap parses it
-                // unconditionally.
-                if (!string.IsNullOrEmpty(_golf.gps))
+                // The map is opened only when a gps payload exists (not the text "null"), since
+                // showMap parses it unconditionally.
+                if (!string.IsNullOrEmpty(_golf.gps) && JsonConvert.DeserializeObject<Gps>(_golf.gps) != null)
                 {
                     this.showMap();
                 }
@@ -285,7 +286,8 @@ namespace sollaza
 
             var photos = JsonConvert.DeserializeObject<GolfPhotos>(_golf.photos);
 
-            if (string.IsNullOrEmpty(photos.vignette))
+            // A club stored without photos holds the text "null", which reads back as null.
+            if (photos == null || string.IsNullOrEmpty(photos.vignette))
                 return;
 
             using (var client = new HttpClient())

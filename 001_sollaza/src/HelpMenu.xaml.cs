@@ -44,6 +44,20 @@ namespace sollaza
                 isFirstTime = false;
                 displayAd();
             }
+            displayGuideBook();
+        }
+
+        /// <summary>
+        /// The guide opens once, over the home menu, on the app's first launch.
+        /// </summary>
+        private async void displayGuideBook()
+        {
+            var app = Xamarin.Forms.Application.Current as App;
+            if (app.isFirstLaunch)
+            {
+                app.isFirstLaunch = false;
+                await Navigation.PushAsync(new GuideBook());
+            }
         }
 
         void Current_ConnectivityChanged(object sender, Plugin.Connectivity.Abstractions.ConnectivityChangedEventArgs e)

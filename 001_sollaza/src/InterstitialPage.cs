@@ -41,6 +41,9 @@ namespace sollaza
         }
         private void PopCurrentModal()
         {
+            // "AdsDone" comes up to three times (timer, failed load, closed ad): after the first
+            // pop a late one must not close a modal page opened since.
+            MessagingCenter.Unsubscribe<string>(this, "AdsDone");
             // Both the ad notice and hiding call this, so popping only when a modal exists keeps a
             // second call from acting on an empty stack.
             if (Navigation.ModalStack.Count > 0)

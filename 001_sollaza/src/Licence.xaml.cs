@@ -180,6 +180,9 @@ namespace sollaza
                         }
                         catch { }
                     }
+                    // Renew, duplicate or cancel: the end date is stored too, so the new-licence
+                    // prompt does not come back on every visit.
+                    UpdateValidityEndDate();
                 }
 
             }

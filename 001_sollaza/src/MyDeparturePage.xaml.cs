@@ -70,17 +70,16 @@ namespace sollaza
         }
 
         /// <summary>
-        /// Refreshes through updateCompetitions, the same call the competitions page uses; only
-        /// myTeeTimes is read back here.
+        /// Refreshes the member's tee times (updateTeeTimes), then rebuilds the list from them.
         /// </summary>
         async void Handle_Refreshing(object sender, EventArgs e)
         {
             // Download Data
-            await (Application.Current as App).myProfil.updateCompetitions();
+            await (Application.Current as App).myProfil.updateTeeTimes();
 
             displayList();
 
-            // The spinner is cleared only after the list is rebuilt; if updateCompetitions throws,
+            // The spinner is cleared only after the list is rebuilt; if updateTeeTimes throws,
             // this line is never reached and the spinner stays.
             myResultsListView.IsRefreshing=false;
         }

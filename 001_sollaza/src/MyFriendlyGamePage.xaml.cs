@@ -74,7 +74,7 @@ namespace sollaza
 		{
 			App app = Application.Current as App;
 
-			if (app.isUserConnected || app.myProfil!=null)
+			if (app.isUserConnected && app.myProfil!=null)
 			{
 				if (CrossConnectivity.Current.IsConnected)
 				{
@@ -136,8 +136,8 @@ namespace sollaza
 					listItems.Add(new sollaza.Models.MyFriendlyGamesListItem() { isAdItem = true });
 				}
 				myResultsListView.ItemsSource = listItems;
-            	// Every branch above adds the ad row, so this count includes it.
-            	noFriendlyGameArea.IsVisible = listItems.Count == 0 ? true : false;
+            	// Every branch above adds the ad row, so only the game rows are counted.
+            	noFriendlyGameArea.IsVisible = listItems.Count(item => !item.isAdItem) == 0 ? true : false;
             }
            
 		}

@@ -15,7 +15,11 @@ namespace sollaza.Tests
 			string consent = phone.StartPhone();
 			Assert.StartsWith("=== ConsentPage ===", consent);
 
-			string home = Phone.Run("tap 2");
+			// First launch: the guide opens once over the home menu.
+			Assert.StartsWith("=== SollaZa ===", Phone.Run("tap 2"));
+			Assert.Contains("button: Connexion", Phone.Screen());
+
+			string home = Phone.Run("back");
 			Assert.Contains("HelpMenuListView: list, 6 rows", home);
 			Assert.Contains("1. MA LICENCE", home);
 			Assert.Contains("6. RÈGLES DE GOLF", home);
@@ -33,6 +37,7 @@ namespace sollaza.Tests
 		{
 			phone.StartPhone();
 			Phone.Run("tap 2");
+			Phone.Run("back");
 			Phone.Crashes.Clear();
 
 			string screen = Phone.Run("item HelpMenuListView " + entry);

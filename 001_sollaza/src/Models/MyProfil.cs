@@ -65,7 +65,7 @@ namespace sollaza.Models
             // caller.
             try
             {
-                this.myLicence = await lInstaller.getMyLicence();
+                this.myLicence = await lInstaller.getMyLicence() ?? this.myLicence;
 
             }
             catch
@@ -77,7 +77,7 @@ namespace sollaza.Models
 
             try
             {
-                this.myHistory = await myHisto.getMyHisto();
+                this.myHistory = await myHisto.getMyHisto() ?? this.myHistory;
             }
             catch
             {
@@ -86,7 +86,7 @@ namespace sollaza.Models
 
             try
             {
-                this.myTeeTimes = await myTeeTimesClient.getMyTeeTime();
+                this.myTeeTimes = await myTeeTimesClient.getMyTeeTime() ?? this.myTeeTimes;
             }
             catch
             {
@@ -95,7 +95,7 @@ namespace sollaza.Models
 
             try
             {
-                this.myResults = await myResultsClient.getMyResults();
+                this.myResults = await myResultsClient.getMyResults() ?? this.myResults;
             }
             catch
             {
@@ -104,17 +104,7 @@ namespace sollaza.Models
 
             try
             {
-                this.myCompetitions = await myCompetitionsClient.getMyCompetitions();
-            }
-            catch
-            {
-
-            }
-
-
-            try
-            {
-                this.mySpace = await mySpaceClient.getMySpace();
+                this.myCompetitions = await myCompetitionsClient.getMyCompetitions() ?? this.myCompetitions;
             }
             catch
             {
@@ -124,7 +114,17 @@ namespace sollaza.Models
 
             try
             {
-                this.HistoIndex = await mHistoClient.GetHistoIndex();
+                this.mySpace = await mySpaceClient.getMySpace() ?? this.mySpace;
+            }
+            catch
+            {
+
+            }
+
+
+            try
+            {
+                this.HistoIndex = await mHistoClient.GetHistoIndex() ?? this.HistoIndex;
             }
             catch
             {
@@ -133,7 +133,7 @@ namespace sollaza.Models
 
             try
             {
-                this.HistoLevel = await mHistoClient.GetHistoLevel();
+                this.HistoLevel = await mHistoClient.GetHistoLevel() ?? this.HistoLevel;
             }
             catch
             {
@@ -153,7 +153,7 @@ namespace sollaza.Models
 
             try
             {
-                this.myFriendlyGames = await friendlyGamesClient.getMyFriendlyGames(0L);
+                this.myFriendlyGames = await friendlyGamesClient.getMyFriendlyGames(0L) ?? this.myFriendlyGames;
             }
             catch
             {
@@ -162,7 +162,7 @@ namespace sollaza.Models
 
             try
             {
-                this.myUrls = await myUrlsClient.getMyUrls();
+                this.myUrls = await myUrlsClient.getMyUrls() ?? this.myUrls;
             }
             catch
             {

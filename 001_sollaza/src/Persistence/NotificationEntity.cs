@@ -14,16 +14,19 @@ namespace sollaza.Persistence
     public class NotificationEntity
     {
         private SQLiteAsyncConnection _connection;
+        // The table is created once per instance; every query waits for it first.
+        private Task _tableCreated;
 
         private int maxNotifications = 10;
         public NotificationEntity()
         {
             _connection = DependencyService.Get<ISQLiteDb>().GetConnection();
-            _connection.CreateTableAsync<NotificationTable>();
+            _tableCreated = _connection.CreateTableAsync<NotificationTable>();
         }
 
         public async Task insertNotificationAsync(NotificationTable notification)
         {
+            await _tableCreated;
 
             var result = await _connection.InsertAsync(notification);
             //Count the number of notifications
@@ -51,6 +54,7 @@ namespace sollaza.Persistence
 
         public async Task<List<NotificationTable>> GetAllNotifications()
         {
+            await _tableCreated;
             // Lists by created_at, newest first, while trimming goes by id; the two orders agree
             // only while ids rise with arrival time.
             var notifications = await _connection.Table<NotificationTable>().OrderByDescending(notif => notif.created_at).Take(maxNotifications).ToListAsync();
@@ -60,6 +64,7 @@ namespace sollaza.Persistence
 
         public async Task<bool> TableExists()
         {
+            await _tableCreated;
 
             var query = "SELECT name FROM sqlite_master WHERE type='table' AND name='Notifications';";
             var name = await _connection.ExecuteScalarAsync<string>(query);
@@ -71,6 +76,7 @@ namespace sollaza.Persistence
         public async Task<bool> DeleteTable()
 
         {
+            await _tableCreated;
 
             var result = await _connection.DropTableAsync<NotificationTable>();
             return true;
@@ -79,6 +85,7 @@ namespace sollaza.Persistence
         public async Task<int> Count()
 
         {
+            await _tableCreated;
 
             var result = await _connection.Table<NotificationTable>().CountAsync();
             return result;
@@ -112,7 +119,7 @@ namespace sollaza.Persistence
                     // Stored in UTC so the newest-first order does not depend on the device's time
                     // zone.
                     notification.created_at = DateTime.UtcNow;
-                    DBlocal.insertNotificationAsync(notification);
+                    await DBlocal.insertNotificationAsync(notification);
                 }
             }
             catch (Exception)

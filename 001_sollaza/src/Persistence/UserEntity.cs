@@ -27,8 +27,9 @@ namespace sollaza.Persistence
 
         public void addUser(UserTable user)
         {
-            // Not awaited: the caller gets no completion, row count or error from the insert.
-            _connection.InsertAsync(user);
+            // Not awaited: the caller gets no completion, row count or error from the save. A
+            // saved account is replaced, so signing in again updates its password.
+            _connection.InsertOrReplaceAsync(user);
         }
 
         public void insertListOfUsers(IEnumerable list)

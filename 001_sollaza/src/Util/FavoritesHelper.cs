@@ -93,7 +93,7 @@ namespace sollaza.Util
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                     {
                         Models.FavoriteCourse retFavCourse = await fcr.likeNewGame(club_id, course_id);
-                        if (retFavCourse != null)
+                        if (retFavCourse == null)
                             await app.MainPage.DisplayAlert(Resx.AppResources.warning, Resx.AppResources.favoriteAddError,
                                               Resx.AppResources.ok); 
                         else { 

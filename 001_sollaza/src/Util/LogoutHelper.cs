@@ -12,9 +12,9 @@ namespace sollaza.Util
                 {
 
                     //Unsubscribe
-                    Utils.NotificationHelper.UnsubscribeToTopic(app.currentUserName);
+                    Utils.NotificationHelper.UnsubscribeToTopic(app.currentUserLicence);
                     // The session is cleared after unsubscribing, because unsubscribing still
-                    // needs the current user name.
+                    // needs the current licence number (the topic sign-in subscribed).
                     app.isUserConnected = false;
                     app.myProfil = null;
                     app.currentUserName = String.Empty;
