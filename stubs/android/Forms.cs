@@ -255,7 +255,6 @@ namespace Xamarin.Forms.Platform.Android
 
 		public Task PushModalAsync(Page modal, bool animated)
 		{
-			modal.Parent = Application.Current;
 			Modals.Add(modal);
 			Phone.SyncPages();
 			return Task.CompletedTask;

@@ -44,10 +44,17 @@ namespace Xamarin.Forms.Platform.Android
 		/// <summary>Exceptions that reached the UI loop: on a phone, each would have closed the app.</summary>
 		public static List<Exception> Crashes { get; } = new List<Exception>();
 
-		public static void Print(string line)
+		public static void Print(string line) => Console.Out.WriteLine(line);
+
+		/// <summary>The console, also kept in Output (the stand-ins print what the phone opens).</summary>
+		class Tee : TextWriter
 		{
-			lock (output) output.WriteLine(line);
-			Console.Out.WriteLine(line);
+			readonly TextWriter console;
+			public Tee(TextWriter console) { this.console = console; }
+			public override Encoding Encoding => console.Encoding;
+			public override void Write(char value) { lock (output) output.Write(value); console.Write(value); }
+			public override void Write(string value) { lock (output) output.Write(value); console.Write(value); }
+			public override void WriteLine(string value) { lock (output) output.WriteLine(value); console.WriteLine(value); }
 		}
 
 		public static void Post(Action action)
@@ -123,7 +130,7 @@ namespace Xamarin.Forms.Platform.Android
 		static void Invoke(Action action) => Invoke(() => { action(); return 0; });
 
 		/// <summary>Waits until the UI loop and the app's web requests have been quiet for a moment.</summary>
-		public static void WaitIdle(int quietMs = 300, int maxMs = 30000)
+		public static void WaitIdle(int quietMs = 150, int maxMs = 30000)
 		{
 			var watch = Stopwatch.StartNew();
 			int own = Math.Max(idleWorkers, Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
@@ -178,6 +185,7 @@ namespace Xamarin.Forms.Platform.Android
 
 			if (uiThread == null)
 			{
+				Console.SetOut(new Tee(Console.Out));
 				DiagnosticListener.AllListeners.Subscribe(new HttpObserver());
 				MessagingCenter.Subscribe<Page, AlertArguments>(dialogs, "Xamarin.SendAlert", (page, args) => dialogs.Add(args));
 				MessagingCenter.Subscribe<Page, ActionSheetArguments>(dialogs, "Xamarin.ShowActionSheet", (page, args) => dialogs.Add(args));
@@ -315,7 +323,7 @@ namespace Xamarin.Forms.Platform.Android
 
 		static void SetFocused(VisualElement element, bool focused)
 		{
-			var key = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			var key = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			((IElementController)element).SetValueFromRenderer(key, focused);
 		}
 
@@ -428,22 +436,26 @@ namespace Xamarin.Forms.Platform.Android
 			return "";
 		}
 
-		/// <summary>The texts shown inside a view, joined.</summary>
-		static string Texts(Element element)
+		/// <summary>The texts shown inside a view, joined; with handles, what can be tapped gets one.</summary>
+		static string Texts(Element element) => Texts(element, false);
+
+		/// <summary>With handles (a cell of a grid row), what can be tapped gets one and the texts are joined by spaces.</summary>
+		static string Texts(Element element, bool withHandles)
 		{
 			var parts = new List<string>();
 			void Walk(Element e)
 			{
 				if (e is VisualElement v && !v.IsVisible) return;
 				if (e is Label l && !string.IsNullOrEmpty(l.Text)) parts.Add(l.Text);
-				else if (e is Button b) parts.Add(b.Text);
+				else if (e is Button b) parts.Add(withHandles ? "[" + Handle(b) + "] " + b.Text : b.Text);
+				else if (withHandles && e is View tv && tv.GestureRecognizers.Count > 0) parts.Add("[" + Handle(tv) + "]");
 				else if (e is Image i && i.Source != null) parts.Add("[" + Source(i.Source) + "]");
 				else if (e is ShapeView s) parts.Add("(" + s.ShapeType.ToString().ToLowerInvariant() + " " + s.Color.ToHex() + ")");
 				else if (e.GetType().Name == "AdControlView") parts.Add("(ad)");
 				foreach (var c in Children(e)) Walk(c);
 			}
 			Walk(element);
-			return string.Join(" | ", parts);
+			return string.Join(withHandles ? " " : " | ", parts);
 		}
 
 		static void Describe(Element element, StringBuilder text, string indent)
@@ -456,12 +468,13 @@ namespace Xamarin.Forms.Platform.Android
 				{
 					text.AppendLine(indent + Handle(grid) + ": grid");
 					foreach (var row in grid.Children.Where(c => c.IsVisible).GroupBy(Grid.GetRow).OrderBy(g => g.Key))
-						text.AppendLine(indent + "  row " + row.Key + ": " + string.Join(" | ", row.OrderBy(Grid.GetColumn).Select(Texts)));
+						text.AppendLine(indent + "  row " + row.Key + ": " + string.Join(" | ", row.OrderBy(Grid.GetColumn).Select(c => Texts(c, true))));
 					continue;
 				}
 				var line = Line(view);
 				if (line != null) text.AppendLine(indent + Handle(view) + "  " + line);
-				if (!(view is ShapeView) || line == null) Describe(view, text, indent);
+				// A shape or a tapped layout already shows the texts inside it.
+				if (line == null || !(view is ShapeView || line.StartsWith("tap: "))) Describe(view, text, indent);
 			}
 		}
 

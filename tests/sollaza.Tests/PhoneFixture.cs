@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -48,8 +49,40 @@ namespace sollaza.Tests
 		{
 			string data = Path.Combine(Path.GetTempPath(), "sollaza-phone-" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("SOLLAZA_DATA", data);
+			// A new phone: no push topic followed yet.
+			Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current.UnsubscribeAll();
 			Phone.Start(typeof(sollaza.Droid.MainActivity).Assembly);
 			return Phone.Screen();
+		}
+
+		/// <summary>A new phone, past the consent and the first-launch guide: the home menu.</summary>
+		public string Home()
+		{
+			StartPhone();
+			return Do("tap 2", "back");
+		}
+
+		/// <summary>A new phone with the member signed in from the home menu's sign-in page.</summary>
+		public string SignIn(string licence, string password)
+		{
+			Home();
+			Do("tap login", "type LoginEntry " + licence, "type PwdEntry " + password);
+			return Do("tap " + Handle("Connexion"));
+		}
+
+		public static string Do(params string[] commands)
+		{
+			string screen = null;
+			foreach (var command in commands) screen = Phone.Run(command);
+			return screen;
+		}
+
+		/// <summary>The handle of the view showing text on the screen now.</summary>
+		public static string Handle(string text)
+		{
+			var m = Regex.Match(Phone.Screen(), @"(?m)(?:^\s*(\S+)  [a-z ]+: |\[(\S+)\] )" + Regex.Escape(text) + "( |$)");
+			Assert.True(m.Success, "no view shows " + text);
+			return m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value;
 		}
 
 		public void Dispose()
