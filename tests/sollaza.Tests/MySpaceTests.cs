@@ -45,7 +45,7 @@ namespace sollaza.Tests
 				// The connection comes back: the page refreshes itself.
 				Assert.Contains("nameLabel", Do("online"));
 			}
-			finally { CrossConnectivity.Current.Forced = null; }
+			finally { Do("online"); }
 		}
 
 		[Fact]

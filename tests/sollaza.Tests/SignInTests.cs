@@ -63,7 +63,7 @@ namespace sollaza.Tests
 			{
 				Assert.Contains("Aucune connexion Internet, veuillez réessayer", Do("tap " + Handle("Connexion")));
 			}
-			finally { CrossConnectivity.Current.Forced = null; }
+			finally { Do("online"); }
 		}
 
 		[Fact]
