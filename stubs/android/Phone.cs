@@ -515,7 +515,14 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			command = command.Trim();
 			if (command.Length == 0) return Screen();
-			string error = Invoke(() => Execute(command));
+			string error;
+			try { error = Invoke(() => Execute(command)); }
+			catch (InvalidOperationException e)
+			{
+				// An exception out of the app's handler: on a phone, the app would close.
+				Crashes.Add(e.InnerException);
+				error = "crash: " + e.InnerException.GetType().Name + ": " + e.InnerException.Message;
+			}
 			if (error != null) Print(error);
 			WaitIdle();
 			return Screen();

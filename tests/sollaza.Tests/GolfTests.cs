@@ -105,7 +105,7 @@ namespace sollaza.Tests
 			double index = double.Parse(((App)Application.Current).myProfil.mySpace.ehcp, System.Globalization.CultureInfo.InvariantCulture);
 			int received = (int)Math.Round(index * 126.8 / 113 + 70.0 - 72);
 			Assert.Contains("departureLabel  label: PAR 72 - 5290m", card);
-			var strokes = System.Text.RegularExpressions.Regex.Match(card, @"row 3: (.*)\n").Groups[1].Value.Split(" | ");
+			var strokes = System.Text.RegularExpressions.Regex.Match(card, @"(?m)row 3: (.*)$").Groups[1].Value.Split(" | ");
 			Assert.Equal(received.ToString(), strokes[20]);
 			// Hole 2 has handicap 1: it gets the first stroke, and never fewer than another hole.
 			Assert.All(strokes.Take(9), s => Assert.True(int.Parse(strokes[1]) >= int.Parse(s)));
