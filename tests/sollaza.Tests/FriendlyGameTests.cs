@@ -81,6 +81,8 @@ namespace sollaza.Tests
 			var received = Row(card, 1).Split(" | ").Take(9).Select(int.Parse).ToArray();
 			var points = Enumerable.Range(0, 9).Select(h => Math.Max(0, 2 + par[h] - (strokes[h] - received[h]))).ToArray();
 			Assert.Equal(string.Join(" | ", points) + " | " + points.Sum(), Row(card, 3));
+			// One over par: a bogey's box colour (BogeyScoreColor).
+			Assert.StartsWith("[score1Layout] (box #FF1E88E5) 4", Row(card, 2));
 
 			Assert.Contains("[alert] Partie enregistrée - Votre partie a été enregistrée. Votre nouvel index est", Do("tap " + Handle("check")));
 			string list = Do("answer OK");
