@@ -384,8 +384,9 @@ class Store
 
 	public static byte[] BlankPng(int w, int h)
 	{
-		using var bitmap = new SKBitmap(Math.Clamp(w, 1, 4000), Math.Clamp(h, 1, 4000));
-		bitmap.Erase(new SKColor(0xEE, 0xF1, 0xF4));
+		// One grey channel keeps the file small: it arrives in one read.
+		using var bitmap = new SKBitmap(new SKImageInfo(Math.Clamp(w, 1, 4000), Math.Clamp(h, 1, 4000), SKColorType.Gray8, SKAlphaType.Opaque));
+		bitmap.Erase(new SKColor(0xEE, 0xEE, 0xEE));
 		using var data = bitmap.Encode(SKEncodedImageFormat.Png, 100);
 		return data.ToArray();
 	}
