@@ -87,11 +87,19 @@ namespace sollaza.Tests
 		{
 			phone.Home();
 			var users = new UserEntity();
-			users.addUser(new UserTable { num_licence = "000123456", password = "old" });
-			users.addUser(new UserTable { num_licence = "000123456", password = "new" });
 			Phone.WaitIdle();
+			users.addUser(new UserTable { num_licence = "000123456", password = "old" });
+			Phone.WaitIdle();
+			users.addUser(new UserTable { num_licence = "000123456", password = "new" });
 
-			Assert.Equal("new", users.GetAllUsers().GetAwaiter().GetResult().Single().password);
+			// addUser does not wait for the database: the saved rows are read until the second save shows.
+			var saved = users.GetAllUsers().GetAwaiter().GetResult();
+			for (int i = 0; i < 50 && saved.FirstOrDefault()?.password != "new"; i++)
+			{
+				System.Threading.Thread.Sleep(100);
+				saved = users.GetAllUsers().GetAwaiter().GetResult();
+			}
+			Assert.Equal("new", saved.Single().password);
 		}
 
 		[Fact]
