@@ -20,6 +20,7 @@ namespace sollaza.Tests
 	public sealed class PhoneFixture : IDisposable
 	{
 		readonly Process api;
+		readonly System.Collections.Generic.List<string> phones = new System.Collections.Generic.List<string>();
 		public string Server { get; }
 
 		public PhoneFixture()
@@ -48,6 +49,7 @@ namespace sollaza.Tests
 		public string StartPhone()
 		{
 			string data = Path.Combine(Path.GetTempPath(), "sollaza-phone-" + Guid.NewGuid().ToString("N"));
+			phones.Add(data);
 			Environment.SetEnvironmentVariable("SOLLAZA_DATA", data);
 			// A new phone: no push topic followed yet.
 			Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current.UnsubscribeAll();
@@ -90,6 +92,8 @@ namespace sollaza.Tests
 		public void Dispose()
 		{
 			try { api.Kill(true); } catch (InvalidOperationException) { }
+			foreach (var data in phones)
+				try { Directory.Delete(data, true); } catch (IOException) { }
 		}
 	}
 
