@@ -101,6 +101,11 @@ namespace sollaza.Tests
 			Do("back", "back", "answer OK");
 			string resumed = Do("item golfsListView 1", "item CoursesListView 1", "answer Oui");
 			Assert.StartsWith("[score1Layout] (box", Row(resumed, 2));
+			// Out, In and Total of the par row and of the strokes entered (5 + 4 on holes 1 and 2).
+			var par = Row(resumed, 0).Split(" | ").Select(c => c.Split(' ')[0]).ToArray();
+			Assert.Equal(new[] { "36", "36", "72" }, new[] { par[9], par[19], par[20] });
+			Assert.StartsWith("9 ", Row(resumed, 2).Split(" | ")[9]);
+			Assert.StartsWith("9 ", Row(resumed, 2).Split(" | ")[20]);
 			Assert.Contains("gameDataLabel  label: 11/12/2026 - 10h00 - SP - 18 trous", resumed);
 
 			Assert.Contains("row 10: [", Do("tap " + Handle("reset"), "answer Oui"));
