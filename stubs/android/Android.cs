@@ -222,7 +222,6 @@ namespace Android.App
 
 		public ScreenOrientation RequestedOrientation { get; set; }
 		public Context BaseContext => this;
-		public bool IsFinishing { get; private set; }
 
 		/// <summary>Creates the activity and runs OnCreate, OnStart and OnResume; a NoHistory caller leaves the stack.</summary>
 		internal static void Launch(Type type, Activity caller)
@@ -246,7 +245,6 @@ namespace Android.App
 
 		public void Finish()
 		{
-			IsFinishing = true;
 			stack.Remove(this);
 			if (Current == this) Current = stack.LastOrDefault();
 		}
