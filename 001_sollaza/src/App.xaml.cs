@@ -49,6 +49,7 @@ namespace sollaza {
 		public MasterPage masterPage;
 		public bool isConnectionUp;
 		public bool isFetchingProfil;
+		Task emptyProfilFetch = Task.CompletedTask;
 
 		void Current_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
 		{
@@ -125,14 +126,14 @@ namespace sollaza {
 		}
 
 		/// <summary>
-		/// On reconnection, a missing profile is refetched without awaiting. Only the page whose
+		/// On reconnection, a missing profile is refetched before the page is refreshed. Only the page whose
 		/// pageName name equals source is refreshed, and it must be of the matching type or the
 		/// cast throws.
 		/// </summary>
-		internal void ViewsCurrentConnectivityChanged(object sender, ConnectivityChangedEventArgs e, ContentPage page, string source)
+		internal async void ViewsCurrentConnectivityChanged(object sender, ConnectivityChangedEventArgs e, ContentPage page, string source)
 		{
 			if (e.IsConnected) {
-				handleEmptyProfil();
+				await handleEmptyProfil();
 
 				if (source.Equals(pageName.MyFriendlyGamePage.ToString())) {
 					MyFriendlyGamePage pp = (MyFriendlyGamePage)page;
@@ -208,15 +209,16 @@ namespace sollaza {
 		}
 
 		/// <summary>
-		/// No new fetch starts while one is running. A fetch runs when there is no profile or the
-		/// profile has no mySpace.
+		/// No new fetch starts while one is running; a caller meanwhile waits for the running one.
+		/// A fetch runs when there is no profile or the profile has no mySpace.
 		/// </summary>
 		public async Task handleEmptyProfil() {
-			if (!isFetchingProfil) {
+			if (!isFetchingProfil && emptyProfilFetch.IsCompleted) {
 				if (myProfil == null || (myProfil != null && myProfil.mySpace == null)) {
-					await FetchUserProfil();
+					emptyProfilFetch = FetchUserProfil();
 				}
 			}
+			await emptyProfilFetch;
 		}
 
 		public void loadResxDependency() {

@@ -241,6 +241,7 @@ namespace sollaza
                     }
                 }
             };
+            connectedGridView.SetBinding(VisualElement.IsVisibleProperty, "showConnectedGrid");
 
             StackLayout logoStackView = new StackLayout()
             {

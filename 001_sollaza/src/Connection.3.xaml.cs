@@ -295,7 +295,7 @@ namespace sollaza
             }
             else if (action != null && action != Resx.AppResources.cancelBtn && app.appParameters == null)
             {
-                // soit on a pas le net, soit on recharge les infos: the parameters are fetched again
+                // soit on a pas le netus, soit on recharge les infos
                 app.FetchAppParameters();
                 await DisplayAlert(Resx.AppResources.warning, Resx.AppResources.checkInternetConn, Resx.AppResources.ok);
             }

@@ -416,7 +416,7 @@ namespace sollaza
 	        }
 	        
 	        
-	        // ehcp_type "1" marks a game computed as an index and "0" a game computed as a level.
+	        // ehcp_type "0" marks a game computed as an index and "2" a game computed as a level.
 	        // This condition is true when the stored
 	        // game was computed the other way from the current setting, and then the profile
 	        // values are shown instead of the game's.

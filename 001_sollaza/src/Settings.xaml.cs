@@ -83,6 +83,7 @@ namespace sollaza
                             app.currentUserName = string.Empty;
                             app.currentUserLastName = string.Empty;
                             app.currentUserPhotoUrl = string.Empty;
+                            app.masterPage?.updateLoginArea();
 
                             NotificationHelper.UnsubscribeAll();
 

@@ -39,11 +39,7 @@ namespace Java.Lang
 
 namespace Java.IO
 {
-	public class File : Java.Lang.Object
-	{
-		public File(string path) { Path = path; }
-		public string Path { get; }
-	}
+	public class File : Java.Lang.Object { }
 }
 
 namespace Java.Util

@@ -82,21 +82,17 @@ namespace Plugin.DeviceOrientation.Abstractions
 {
 	public enum DeviceOrientations { Undefined, Landscape, Portrait }
 
-	public class OrientationChangedEventArgs : EventArgs
-	{
-		public DeviceOrientations Orientation { get; set; }
-	}
+	public class OrientationChangedEventArgs : EventArgs { }
 }
 
 namespace Plugin.DeviceOrientation
 {
 	using Plugin.DeviceOrientation.Abstractions;
 
-	/// <summary>The phone stays upright: a lock only records the orientation.</summary>
+	/// <summary>The phone stays upright: a lock does nothing.</summary>
 	public class DeviceOrientation
 	{
-		public DeviceOrientations CurrentOrientation { get; private set; } = DeviceOrientations.Portrait;
-		public void LockOrientation(DeviceOrientations orientation) => CurrentOrientation = orientation;
+		public void LockOrientation(DeviceOrientations orientation) { }
 #pragma warning disable CS0067 // the phone is never turned
 		public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
 #pragma warning restore CS0067

@@ -238,8 +238,8 @@ class Store
 		string field = type == 2 ? "level" : "ehcp";
 		var space = m["myspace"].AsObject();
 		string old = Inv(Space(m, field));
-		space[field] = Inv(value);
-		if (type != 2) space["ehcp_date"] = Today;
+		m[field] = Inv(value);
+		if (type != 2) { space["ehcp_date"] = Today; m["licensee"]["ehcp_date"] = Today; }
 		m["histo"][type == 2 ? "level" : "ehcp"].AsArray().Insert(0, new JsonObject { ["date"] = Today, [field] = Inv(value) });
 
 		long id = NextId();

@@ -1,14 +1,11 @@
-// Stand-in for Microsoft.AppCenter (Analytics, Crashes): no analytics service here; Start only records the call.
+// Stand-in for Microsoft.AppCenter (Analytics, Crashes): no analytics service here; Start does nothing.
 using System;
-using System.Collections.Generic;
 
 namespace Microsoft.AppCenter
 {
 	public static class AppCenter
 	{
-		public static List<Type> StartedServices { get; } = new List<Type>();
-
-		public static void Start(string appSecret, params Type[] services) => StartedServices.AddRange(services);
+		public static void Start(string appSecret, params Type[] services) { }
 	}
 }
 

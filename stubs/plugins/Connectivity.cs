@@ -41,6 +41,7 @@ namespace Plugin.Connectivity
 
 	public static class CrossConnectivity
 	{
-		public static Connectivity Current { get; } = new Connectivity();
+		/// <summary>Settable so that each phone a test starts in one process begins with no listener.</summary>
+		public static Connectivity Current { get; set; } = new Connectivity();
 	}
 }

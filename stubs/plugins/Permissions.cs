@@ -2,13 +2,10 @@
 // (PermissionsImplementation) takes Android types and lives in stubs/android.
 namespace Plugin.Permissions.Abstractions
 {
-	public enum PermissionStatus { Denied, Granted }
+	public enum PermissionStatus { }
 }
 
 namespace Plugin.Permissions
 {
-	public static class CrossPermissions
-	{
-		public static bool IsSupported => true;
-	}
+	public static class CrossPermissions { }
 }

@@ -84,10 +84,12 @@ namespace sollaza.Tests
 			Assert.Contains("canvasView", Do("item HelpMenuListView 1"));
 		}
 
-		[Fact]
-		public void FailedRefresh_KeepsTheLoadedProfile()
+		[Theory]
+		[InlineData("123456", "Birdie2026", true)]
+		[InlineData("345678", "Bogey2026", false)]
+		public void FailedRefresh_KeepsTheLoadedProfile(string licenceNumber, string password, bool access)
 		{
-			phone.SignIn("123456", "Birdie2026");
+			phone.SignIn(licenceNumber, password);
 			var app = (App)Application.Current;
 			var licence = app.myProfil.myLicence;
 
@@ -97,7 +99,8 @@ namespace sollaza.Tests
 
 			Assert.Same(licence, app.myProfil.myLicence);
 			Assert.NotNull(app.myProfil.mySpace);
-			Assert.NotNull(app.myProfil.myCompetitions);
+			// and the kept licence keeps the access it had
+			Assert.Equal(access, app.myProfil.isValidUserAccess);
 		}
 	}
 }

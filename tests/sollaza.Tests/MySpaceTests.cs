@@ -41,8 +41,9 @@ namespace sollaza.Tests
 			phone.SignIn("123456", "Birdie2026");
 			try
 			{
-				Assert.Contains("Aucune connexion Internet", Do("item HelpMenuListView 2", "offline", "back", "item HelpMenuListView 2"));
-				// The connection comes back: the page refreshes itself.
+				Assert.Contains("Aucune connexion Internet", Do("offline", "item HelpMenuListView 2"));
+				// The connection comes back: the missing profile is fetched, then the page refreshes itself.
+				((App)Application.Current).myProfil = null;
 				Assert.Contains("nameLabel", Do("online"));
 			}
 			finally { Do("online"); }

@@ -53,8 +53,8 @@ namespace sollaza.Tests
 			Environment.SetEnvironmentVariable("SOLLAZA_DATA", data);
 			// A new phone: no push topic followed yet.
 			Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current.UnsubscribeAll();
-			// and the machine's own network state (a test leaves it online)
-			Plugin.Connectivity.CrossConnectivity.Current.Forced = null;
+			// and the machine's own network state, with no page of an earlier phone listening to it
+			Plugin.Connectivity.CrossConnectivity.Current = new Plugin.Connectivity.Connectivity();
 			Phone.Start(typeof(sollaza.Droid.MainActivity).Assembly);
 			return Phone.Screen();
 		}

@@ -65,7 +65,14 @@ namespace sollaza.Models
             // caller.
             try
             {
-                this.myLicence = await lInstaller.getMyLicence() ?? this.myLicence;
+                Licence loaded = await lInstaller.getMyLicence();
+                if (loaded == null && this.myLicence != null)
+                {
+                    // A kept licence keeps the access the installer gave it.
+                    this.fullAccessProvided = lInstaller.isFullAccessProvidedForDate(this.myLicence.service_end_date);
+                    this.isSollaZaAccessUser = this.myLicence.sollaza_access == 1;
+                }
+                this.myLicence = loaded ?? this.myLicence;
 
             }
             catch
