@@ -59,8 +59,7 @@ namespace sollaza.Tests
 		{
 			phone.Home();
 			AroundToulouse();
-			try { Assert.Contains("Une connexion Internet est nécessaire", Do("offline", "tap " + Handle("Réinitialiser la liste des golfs"))); }
-			finally { Do("online"); }
+			Assert.Contains("Une connexion Internet est nécessaire", Do("offline", "tap " + Handle("Réinitialiser la liste des golfs")));
 		}
 
 		[Fact]

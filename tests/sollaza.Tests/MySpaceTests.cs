@@ -39,14 +39,10 @@ namespace sollaza.Tests
 			Assert.DoesNotContain("resultsBtn", restricted);
 
 			phone.SignIn("123456", "Birdie2026");
-			try
-			{
-				Assert.Contains("Aucune connexion Internet", Do("offline", "item HelpMenuListView 2"));
-				// The connection comes back: the missing profile is fetched, then the page refreshes itself.
-				((App)Application.Current).myProfil = null;
-				Assert.Contains("nameLabel", Do("online"));
-			}
-			finally { Do("online"); }
+			Assert.Contains("Aucune connexion Internet", Do("offline", "item HelpMenuListView 2"));
+			// The connection comes back: the missing profile is fetched, then the page refreshes itself.
+			((App)Application.Current).myProfil = null;
+			Assert.Contains("nameLabel", Do("online"));
 		}
 
 		[Fact]

@@ -41,12 +41,8 @@ namespace sollaza.Tests
 		{
 			phone.Home();
 			Do("item HelpMenuListView 5");
-			try
-			{
-				Assert.Contains("label: Aucune connexion Internet", Do("offline"));
-				Assert.Contains("NewsListView: list, 4 rows", Do("online"));
-			}
-			finally { Do("online"); }
+			Assert.Contains("label: Aucune connexion Internet", Do("offline"));
+			Assert.Contains("NewsListView: list, 4 rows", Do("online"));
 			Assert.Contains("NewsListView: list, 4 rows", Do("refresh NewsListView"));
 
 			Do("item NewsListView 2");

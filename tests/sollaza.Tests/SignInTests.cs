@@ -59,11 +59,7 @@ namespace sollaza.Tests
 			Do("answer OK", "type LoginEntry 123456");
 			Assert.Contains("Veuillez saisir votre mot de passe", Do("tap " + Handle("Connexion")));
 			Do("answer OK", "type PwdEntry Birdie2026", "offline");
-			try
-			{
-				Assert.Contains("Aucune connexion Internet, veuillez réessayer", Do("tap " + Handle("Connexion")));
-			}
-			finally { Do("online"); }
+			Assert.Contains("Aucune connexion Internet, veuillez réessayer", Do("tap " + Handle("Connexion")));
 		}
 
 		[Fact]
