@@ -26,7 +26,7 @@ namespace sollaza
             HeaderSecurity encodage = new HeaderSecurity();
             String header = encodage.generateHeaderForCnx(pwd);
             login = handleLicenceNumber(login);
-            String postData = "login=" + login + "&pwd=" + Uri.EscapeDataString(pwd) + "&security=" + header;
+            String postData = "login=" + Uri.EscapeDataString(login) + "&pwd=" + Uri.EscapeDataString(pwd) + "&security=" + header;
 
             var request = new HttpRequestMessage(HttpMethod.Post, new Uri(Url)) { Content = new StringContent(postData, Encoding.UTF8, "application/x-www-form-urlencoded") };
             var response = await HttpClientHelper.sendRequestAsync(request);
@@ -125,7 +125,13 @@ namespace sollaza
 				}
 				app = null;
             }
-            catch { }
+            catch
+            {
+                // A failure once this sign-in was accepted undoes it, as the failure result says.
+                App app = Xamarin.Forms.Application.Current as App;
+                if (app.isUserConnected && login.Equals(app.currentUserLicence))
+                    app.isUserConnected = false;
+            }
 
             return result;
         }
@@ -253,6 +259,7 @@ namespace sollaza
             }
 			catch (Exception err)
 			{
+				await DisplayAlert(Resx.AppResources.warning, Resx.AppResources.unexpedErrorTryAgain, Resx.AppResources.ok);
 			}
 		}
 

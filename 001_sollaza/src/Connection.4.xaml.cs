@@ -100,7 +100,8 @@ namespace sollaza
 
                         try
                         {
-                            using (var httpResponse = await new HttpClient().GetAsync(mApp.currentUserPhotoUrl))
+                            using (var client = new HttpClient())
+                            using (var httpResponse = await client.GetAsync(mApp.currentUserPhotoUrl))
                             {
                                 if (httpResponse.StatusCode == HttpStatusCode.OK)
                                 {
@@ -121,7 +122,8 @@ namespace sollaza
                         connectedLicenceNumberLabel.Text = string.Empty;
                         try
                         {
-                            using (var httpResponse = await new HttpClient().GetAsync(mApp.currentUserPhotoUrl))
+                            using (var client = new HttpClient())
+                            using (var httpResponse = await client.GetAsync(mApp.currentUserPhotoUrl))
                             {
                                 if (httpResponse.StatusCode == HttpStatusCode.OK)
                                 {

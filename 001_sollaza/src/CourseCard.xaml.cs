@@ -188,15 +188,15 @@ namespace sollaza {
 			string slopFrontMan = mCourse.tees[mTeeIndex].slp_hom_aller;
 			string slopBackMan = mCourse.tees[mTeeIndex].slp_hom;
 			double sssfvalue;
-			// Ratings arrive as strings with a point; each is turned to a comma before parsing,
-			// and a value that fails to parse becomes 0.
-			double.TryParse(ladyFlag != 0 ? sssFrontMan.Replace('.',',') : sssFrontWoman.Replace('.', ','), out sssfvalue);
+			// Ratings arrive as strings with a point and are read whatever the phone's culture;
+			// a value that fails to parse becomes 0.
+			sssfvalue = StringHelper.parseDouble(ladyFlag != 0 ? sssFrontMan : sssFrontWoman);
 			double slopfvalue;
-			double.TryParse(ladyFlag != 0 ? slopFrontMan.Replace('.',',') : slopFrontWoman.Replace('.', ','), out slopfvalue);
+			slopfvalue = StringHelper.parseDouble(ladyFlag != 0 ? slopFrontMan : slopFrontWoman);
 			double sssbvalue;
-			double.TryParse(ladyFlag != 0 ? sssBackMan.Replace('.', ',') : sssBackWoman.Replace('.', ','), out sssbvalue);
+			sssbvalue = StringHelper.parseDouble(ladyFlag != 0 ? sssBackMan : sssBackWoman);
 			double slopbvalue;
-			double.TryParse(ladyFlag != 0 ? slopBackMan.Replace('.', ',') : slopBackWoman.Replace('.', ','), out slopbvalue);
+			slopbvalue = StringHelper.parseDouble(ladyFlag != 0 ? slopBackMan : slopBackWoman);
 
 			int iplay = 0;
 			var parsHash = new Dictionary<int, T> { };
@@ -401,9 +401,9 @@ namespace sollaza {
 			Models.MySpace Parameters = (App.Current as App).myProfil?.mySpace;
 			double vindex;
 			string ind = Parameters == null || string.IsNullOrEmpty(Parameters.ehcp) ? string.Empty : Parameters.ehcp;
-			// The decimal point is swapped for a comma before parsing, so the parse relies on a
-			// comma-decimal culture; if parsing fails, vindex stays 0 and only sss - par counts.
-			double.TryParse(ind.Replace('.', ','), out vindex);
+			// The index has a decimal point whatever the phone's culture; if parsing fails, vindex
+			// is 0 and only sss - par counts.
+			vindex = StringHelper.parseDouble(ind);
 
 			// Strokes received = index * slope / 113 + (sss - par), rounded to the nearest
 			// integer; e.g. index 18.4, slope 130, sss 72.1, par 72 gives 18.4*130/113 + 0.1 =

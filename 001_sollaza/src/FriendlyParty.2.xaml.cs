@@ -156,8 +156,8 @@ namespace sollaza
         /// </summary>
         async void hideUselessScrollColumns()
         {
-            // The last column's width is set to 0 until the header content is at least as wide as
-            // the scroller.
+            // The last column's width is set to 0 once when the header content is narrower than
+            // the scroller; the layout only follows after this method returns.
             while (true)
             {
                 if (headerScroller.Content.Width >= headerScroller.Width)
@@ -165,6 +165,7 @@ namespace sollaza
                 else
                 {
                     gridHoleColumns.ColumnDefinitions[gridHoleColumns.ColumnDefinitions.Count - 1].Width = 0;
+                    break;
                 }
             }
         }

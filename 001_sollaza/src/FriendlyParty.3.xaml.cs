@@ -444,7 +444,7 @@ namespace sollaza
 	            }
 	            else
 	            {
-	                // ehcp here holds a level, because ehcp_type is "0" on this path, so only its
+	                // ehcp here holds a level, because ehcp_type is not "0" on this path, so only its
 	                // whole part is shown, as with the profile level.
 	                levelNumber.Text = mFriendlyGame.ehcp.Split('.').First();
 	                indexText.Text = AppResources.departureLevel;

@@ -74,8 +74,8 @@ namespace sollaza
 
 					// Day-first date and 24-hour time, e.g. 5 March 14:07 gives "05/03/yyyy" and
 					// "14:07".
-					string cdate = string.Format("{0:dd/MM/yyyy}", friendlyPartyDate);
-					string cHour = string.Format("{0:HH:mm}", friendlyPartyDate);
+					string cdate = string.Format(CultureInfo.InvariantCulture, "{0:dd/MM/yyyy}", friendlyPartyDate);
+					string cHour = string.Format(CultureInfo.InvariantCulture, "{0:HH:mm}", friendlyPartyDate);
 					// Gross and net totals come from the whole score matrix. Any unfilled hole
 					// still at -1 lowers the gross total by one.
 					int grossScore = mGameScore.scoreMatrix.ToList().Sum(x => x.score);

@@ -100,7 +100,7 @@ namespace sollaza
         /// <summary>
         /// async void, so callers cannot await it: mCourses may still be unset when the next line
         /// after a call runs. displayError only silences the offline alert; the refresh spinner is
-        /// cleared only on the connected path.
+        /// cleared on both paths.
         /// </summary>
         public async void getCourses(bool displayError = true)
         {
@@ -114,6 +114,7 @@ namespace sollaza
             }
             else
             {
+                CoursesListView.IsRefreshing = false;
                 if (displayError)
                 {
                     await DisplayAlert(AppResources.connectionError, AppResources.noInternetCnxRetry, AppResources.ok);
@@ -236,7 +237,8 @@ namespace sollaza
             TapGestureRecognizer calculateButtonTapGestureRecognizer = new TapGestureRecognizer();
             calculateButtonTapGestureRecognizer.Tapped += async (s, e) =>
             {
-                if (listCourses != null && listCourses.Any())
+                // Before the background load has filled mCourses (or offline) nothing is collected.
+                if (listCourses != null && listCourses.Any() && mCourses != null)
                 {
                     List<Course> courses = new List<Course>();
                     foreach (var item in listCourses)
@@ -257,23 +259,27 @@ namespace sollaza
             phoneButton.GestureRecognizers.Add(callButtonTapGestureRecognizer);
             calculateButton.GestureRecognizers.Add(calculateButtonTapGestureRecognizer);
 
+            try
             {
                 // The constructor blocks until the banner download finishes, so the page cannot
-                // appear before then.
+                // appear before then; a failed download leaves the banner unset.
                 Task.Run(LoadGolfBanner).Wait();
+            }
+            catch (Exception)
+            {
             }
 
             TapGestureRecognizer backgroundButtonTapGestureRecognizer = new TapGestureRecognizer();
             backgroundButtonTapGestureRecognizer.Tapped += (s, e) =>
             {};
 
-            //get courses info in background
+            //get courses info in background, started on the UI thread since getCourses updates the list
             Task.Factory.StartNew(() =>
             {
                 // Passing false keeps the background load quiet when offline; the user sees the
                 // alert only on a manual refresh or a tap.
                 getCourses(false);
-            }).ContinueWith((task)=>
+            }, System.Threading.CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext()).ContinueWith((task)=>
             {
             });
         }

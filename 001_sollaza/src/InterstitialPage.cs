@@ -44,9 +44,9 @@ namespace sollaza
             // "AdsDone" comes up to three times (timer, failed load, closed ad): after the first
             // pop a late one must not close a modal page opened since.
             MessagingCenter.Unsubscribe<string>(this, "AdsDone");
-            // Both the ad notice and hiding call this, so popping only when a modal exists keeps a
-            // second call from acting on an empty stack.
-            if (Navigation.ModalStack.Count > 0)
+            // Both the ad notice and hiding call this, so popping only while this page is the top
+            // modal keeps a second call, or a modal pushed over it, from being closed.
+            if (Navigation.ModalStack.Count > 0 && Navigation.ModalStack[Navigation.ModalStack.Count - 1] == this)
             {
                 Navigation.PopModalAsync(true);
             }

@@ -113,9 +113,15 @@ namespace sollaza
 
                     refreshingImageLayoutArea.IsVisible = true;
 
-                    await application.LoadProfilAndLicense();
-
-                    refreshingImageLayoutArea.IsVisible = false;
+                    try
+                    {
+                        await application.LoadProfilAndLicense();
+                    }
+                    finally
+                    {
+                        // A failed reload hides the overlay too, so a later refresh is not refused.
+                        refreshingImageLayoutArea.IsVisible = false;
+                    }
 
                     isRecto = true;
                     rotationMax = 360;
@@ -146,9 +152,15 @@ namespace sollaza
 
                     refreshingImageLayoutArea.IsVisible = true;
 
-                    await application.LoadProfilAndLicense();
-
-                    refreshingImageLayoutArea.IsVisible = false;
+                    try
+                    {
+                        await application.LoadProfilAndLicense();
+                    }
+                    finally
+                    {
+                        // A failed reload hides the overlay too, so a later refresh is not refused.
+                        refreshingImageLayoutArea.IsVisible = false;
+                    }
 
                     isRecto = true;
                     rotationMax = 360;
@@ -224,6 +236,10 @@ namespace sollaza
 
                     await initImagesAsync();
 
+                    // Before the profile has loaded (offline start) only the saved card is shown.
+                    if (application.myProfil == null || application.myProfil.myLicence == null)
+                        return;
+
                     string format = "dd/MM/yyyy";
 
                     CultureInfo provider = new CultureInfo("fr-FR");
@@ -255,9 +271,12 @@ namespace sollaza
         {
             base.OnDisappearing();
 
-            // Stopping the flip when the page is left can leave waitingToDraw true until the next
-            // completed flip.
+            // Stopping the flip when the page is left ends it on the face it was turning to, so
+            // taps flip the card again when the page comes back.
             this.AbortAnimation("yRotationAnimation");
+            rotationValue = rotationMax;
+            bitmapDisplay = this.isRecto ? bitmapRecto : bitmapVerso;
+            waitingToDraw = false;
         }
 
         async Task initImagesAsync()
@@ -516,20 +535,23 @@ namespace sollaza
             {
                 await drawAndSaveImageAsync(imagePath2, false);
             }
+            imagePath1?.Dispose();
+            imagePath2?.Dispose();
 
             // If either face failed to download, the method reports failure, even when the other
             // face was drawn and saved.
             if (imagePath1 == null || imagePath2 == null)
             {
+                loadingArea.IsVisible = false;
                 await DisplayAlert(AppResources.warning, AppResources.unexpectedErrorLicenseDownload, AppResources.ok);
                 return false;
             }
 
             await getFilesFromPCLStorage();
 
-            // Note the OR here: initBitmapAsync itself still requires both files, so with only one
-            // file present nothing is displayed.
-            if (license_recto != null || license_verso != null)
+            // initBitmapAsync requires both files; a face that could not be drawn or saved is
+            // reported.
+            if (license_recto != null && license_verso != null)
             {
                 await initBitmapAsync();
             }
@@ -590,8 +612,13 @@ namespace sollaza
                             // saved from the text-bearing bitmap directly.
                             SKData data = isRectoFace ? SKImage.FromBitmap(bitmap_final).Encode(SKEncodedImageFormat.Png, 100) : img.Encode(SKEncodedImageFormat.Png, 100);
                             data.SaveTo(stream);
+                            data.Dispose();
                         }
 
+                        canvas.Dispose();
+                        bitmap.Dispose();
+                        bitmap_final.Dispose();
+                        img?.Dispose();
                         bitmap_final = null;
                         img = null;
                     }
@@ -777,9 +804,9 @@ namespace sollaza
                     if (i == 11)
                     {
                         // The circle position is estimated at about 29 pixels per character of the
-                        // last line. It uses the raw, untrimmed text, so a null b12 throws here.
-                        canvas.DrawCircle(new SKPoint(offsetX + (texts[i].Length * 29) + 39, offsetY - 16), 34, circlePaint);
-                        canvas.DrawCircle(new SKPoint(offsetX + (texts[i].Length * 29) + 40, offsetY - 15), 30, circlePaint2);
+                        // last line. It uses the raw, untrimmed text; a null b12 counts as empty.
+                        canvas.DrawCircle(new SKPoint(offsetX + ((texts[i] ?? string.Empty).Length * 29) + 39, offsetY - 16), 34, circlePaint);
+                        canvas.DrawCircle(new SKPoint(offsetX + ((texts[i] ?? string.Empty).Length * 29) + 40, offsetY - 15), 30, circlePaint2);
                     }
 
                     if (i == 2 || i == 5)

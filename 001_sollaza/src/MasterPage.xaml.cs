@@ -230,7 +230,7 @@ namespace sollaza
 					logo.IsVisible = true;
 
 					// Load the avatar picture
-					HttpClient resultClient = new HttpClient();
+					using (HttpClient resultClient = new HttpClient())
                     // Any network or decoding failure leaves the previous avatar in place; only a
                     // 200 response replaces it.
                     using (HttpResponseMessage response = await resultClient.GetAsync(app.currentUserPhotoUrl))

@@ -206,9 +206,10 @@ namespace sollaza
 					}
 					catch (Exception ex)
 					{
-						// Any exception from the REST calls or the navigation is swallowed, so the
-						// page stays as it is and shows no message.
+						// Any exception from the REST calls or the navigation leaves the page as it
+						// is, with the loading error shown.
 						var exMessage = ex.Message;
+						await DisplayAlert(sollaza.Resx.AppResources.warning, sollaza.Resx.AppResources.unableToLoad, sollaza.Resx.AppResources.ok);
 					}
 				}
 				else
@@ -257,6 +258,7 @@ namespace sollaza
 				catch (Exception ex)
 				{
 					var exMessage = ex.Message;
+					await DisplayAlert(sollaza.Resx.AppResources.warning, sollaza.Resx.AppResources.unexpedErrorTryAgain, sollaza.Resx.AppResources.ok);
 				}
 		}
 	}

@@ -36,7 +36,7 @@ namespace sollaza
 				int s_num = Convert.ToInt32(score.Text);
 				s_num++;
 				score.Text = s_num.ToString();
-				mLabel.Text = s_num.ToString();
+				if (mLabel != null) mLabel.Text = s_num.ToString();
 			};
 			plusBtn.GestureRecognizers.Add(plusGesture);
 			var minusGesture = new TapGestureRecognizer();
@@ -46,7 +46,7 @@ namespace sollaza
 				{
 					s_num--;
 					score.Text = s_num.ToString();
-					mLabel.Text = s_num.ToString();			
+					if (mLabel != null) mLabel.Text = s_num.ToString();			
 				}
 			};
 			minusBtn.GestureRecognizers.Add(minusGesture);

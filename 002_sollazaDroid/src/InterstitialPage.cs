@@ -99,10 +99,12 @@ namespace sollaza.Droid
 
         protected override void Dispose(bool disposing)
         {
+            base.Dispose(disposing);
         }
 
         protected override void OnAttachedToWindow()
         {
+            base.OnAttachedToWindow();
         }
 
         protected override void OnDetachedFromWindow()

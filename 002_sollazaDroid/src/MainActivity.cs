@@ -117,9 +117,9 @@ namespace sollaza.Droid
             //rules.epub이 있으면 복사를 하지 않는다.
             if (!File.Exists(dbPath))
             {
-                // This branch runs only when the file is absent, so OpenOrCreate always creates a
-                // new file here.
-                using (var dbFileStream = new FileStream(dbPath, FileMode.OpenOrCreate))
+                // The copy goes to a ".part" file, renamed only once complete, so an interrupted
+                // copy leaves no truncated rules.epub and is done again at the next start.
+                using (var dbFileStream = new FileStream(dbPath + ".part", FileMode.Create))
                 {
                     var buffer = new byte[1024];
                     int length = buffer.Length;
@@ -137,6 +137,7 @@ namespace sollaza.Droid
                     dbFileStream.Close();
                     dbAssetStream.Close();
                 }
+                File.Move(dbPath + ".part", dbPath);
             }
         }
 

@@ -28,16 +28,16 @@ namespace sollaza.Droid
             base.OnResume();
 
             // MainActivity is started from the continuation once the background task completes.
-            Task.Factory.StartNew(() =>
+            Task.Run(async () =>
             {
-                SimulateStartup();
+                await SimulateStartup();
             }).ContinueWith((task) =>
             {
                 StartActivity(new Android.Content.Intent(Android.App.Application.Context, typeof(MainActivity)));
             });
         }
 
-        async void SimulateStartup()
+        async Task SimulateStartup()
         {
             await Task.Delay(100); // Simulate a bit of startup work.
         }

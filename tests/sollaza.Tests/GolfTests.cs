@@ -94,9 +94,43 @@ namespace sollaza.Tests
 		}
 
 		[Fact]
-		public void CourseCard_SwitchesTees_AndSpreadsTheStrokesReceived()
+		public void ClubWhoseBannerCannotBeFetched_StillOpens()
 		{
-			phone.SignIn("123456", "Birdie2026");
+			phone.Home();
+			AroundToulouse();
+			var closed = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			closed.Start();
+			int port = ((System.Net.IPEndPoint)closed.LocalEndpoint).Port;
+			closed.Stop();
+			string photos = "{\"vignette\":\"http://127.0.0.1:" + port + "/vignette.png\"}";
+			new sollaza.Persistence.GolfEntity().addGolf(new GolfTable { club_id = "8", club_name = "Golf sans image", courses = "null", photos = photos, gps = "null" });
+			Phone.WaitIdle();
+			Phone.Crashes.Clear();
+
+			Assert.Contains("label: Golf sans image", Do("tap searchBtn", "type searchBar sans image", "item golfsListView 2"));
+			Assert.Empty(Phone.Crashes);
+		}
+
+		[Fact]
+		public void GolfCard_OpenedOffline_CalculateWaitsForTheCourses()
+		{
+			phone.Home();
+			AroundToulouse();
+			Phone.Crashes.Clear();
+
+			Do("offline", "item golfsListView 1", "tap calculateButton");
+			Assert.Empty(Phone.Crashes);
+		}
+
+		[Theory]
+		[InlineData("fr_FR")]
+		[InlineData("en_US")]
+		public void CourseCard_SwitchesTees_AndSpreadsTheStrokesReceived(string locale)
+		{
+			// On a phone whose decimal mark is a point the ratings and the index read the same.
+			Environment.SetEnvironmentVariable("SOLLAZA_LOCALE", locale);
+			try { phone.SignIn("123456", "Birdie2026"); }
+			finally { Environment.SetEnvironmentVariable("SOLLAZA_LOCALE", null); }
 			Do("item HelpMenuListView 4", "answer OK", "item golfsListView 1");
 			string card = Do("item CoursesListView 1");
 

@@ -34,6 +34,22 @@ namespace sollaza.Tests
 			string again = Do("back", "item HelpMenuListView 1");
 			Assert.Contains("canvasView  canvas: 360x640 painted", again);
 			Assert.DoesNotContain("[alert]", again);
+
+			// Offline, before the profile has loaded (a start without network), the card comes from the files too.
+			Phone.Crashes.Clear();
+			((App)Application.Current).myProfil = null;
+			Assert.Contains("canvasView  canvas: 360x640 painted", Do("back", "offline", "item HelpMenuListView 1"));
+			Assert.Empty(Phone.Crashes);
+		}
+
+		[Fact]
+		public void Card_WithoutATwelfthBackLine_IsStillSaved()
+		{
+			phone.SignIn("123456", "Birdie2026");
+			((App)Application.Current).myProfil.myLicence.b12 = null;
+			Do("item HelpMenuListView 1", "answer OK", "answer Annuler");
+
+			Assert.True(File.Exists(Path.Combine(Files, "000123456_license_verso.png")));
 		}
 
 		[Fact]

@@ -447,24 +447,19 @@ namespace sollaza.Models
 		{
 			this.scoreMatrix[hole - 1].score = score;
 			this.scoreMatrix[hole - 1].hcp = hcp;
-			// Aggregates are recomputed only for holes 1 to 9; a back-nine update stores the hole
-			// but leaves aller, retour and total unchanged until a front-nine hole is updated
-			// again.
-			if (hole <= 9)
+			// Aggregates are recomputed after every hole, front nine or back nine.
+			this.aller.score = this.getAllerScore();
+			this.total.score = this.aller.score;
+			this.aller.hcp = this.getAllerHcp();
+			this.total.hcp = this.aller.hcp;
+			// The back nine is added only for 18-hole rounds, since getRetourScore would run
+			// past a 9-slot grid.
+			if (!nineHole)
 			{
-				this.aller.score = this.getAllerScore();
-				this.total.score = this.aller.score;
-				this.aller.hcp = this.getAllerHcp();
-				this.total.hcp = this.aller.hcp;
-				// The back nine is added only for 18-hole rounds, since getRetourScore would run
-				// past a 9-slot grid.
-				if (!nineHole)
-				{
-					this.retour.score = this.getRetourScore();
-					this.total.score = this.total.score + this.retour.score;
-					this.retour.hcp = this.getRetourHcp();
-					this.total.hcp = this.total.hcp + this.retour.hcp;
-				}
+				this.retour.score = this.getRetourScore();
+				this.total.score = this.total.score + this.retour.score;
+				this.retour.hcp = this.getRetourHcp();
+				this.total.hcp = this.total.hcp + this.retour.hcp;
 			}
 		}
 

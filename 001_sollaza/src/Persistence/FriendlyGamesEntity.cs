@@ -23,9 +23,8 @@ namespace sollaza.Persistence
             // The connection comes from the platform's ISQLiteDb registration, so one must be
             // registered before this constructor runs.
             _connection = DependencyService.Get<ISQLiteDb>().GetConnection();
-            // The create call is not awaited, so the table may not exist yet when the first query
-            // runs after construction.
-            _connection.CreateTableAsync<FriendlyGamesTable>();
+            // The table is created before the constructor returns, so the first query finds it.
+            _connection.CreateTableAsync<FriendlyGamesTable>().Wait();
         }
 
         /////////////////INSERT OR UPDATE

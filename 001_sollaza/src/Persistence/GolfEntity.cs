@@ -19,9 +19,9 @@ namespace sollaza.Persistence
         public GolfEntity()
         {
             _connection = DependencyService.Get<ISQLiteDb>().GetConnection();
-            // Table creation is started but not awaited, so a call made right after construction
-            // can run before the table exists.
-            _connection.CreateTableAsync<GolfTable>();
+            // The table is created before the constructor returns, so a call made right after
+            // construction finds it.
+            _connection.CreateTableAsync<GolfTable>().Wait();
         }
 
         private SQLiteAsyncConnection _connection;

@@ -14,8 +14,8 @@ namespace sollaza.Persistence
         public LicenceEntity()
         {
             _connection = DependencyService.Get<ISQLiteDb>().GetConnection();
-            // Not awaited, so a lookup made at once may run before the table exists.
-            _connection.CreateTableAsync<LicenceTable>();
+            // Waited for, so a lookup made at once finds the table.
+            _connection.CreateTableAsync<LicenceTable>().Wait();
         }
 
         public void addLicence(LicenceTable licence)

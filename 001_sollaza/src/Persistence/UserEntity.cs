@@ -20,9 +20,8 @@ namespace sollaza.Persistence
         public UserEntity()
         {
             _connection = DependencyService.Get<ISQLiteDb>().GetConnection();
-            // Not awaited, so the table may not exist yet when a query runs right after
-            // construction.
-            _connection.CreateTableAsync<UserTable>();
+            // Waited for, so a query made right after construction finds the table.
+            _connection.CreateTableAsync<UserTable>().Wait();
         }
 
         public void addUser(UserTable user)

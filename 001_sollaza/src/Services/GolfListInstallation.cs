@@ -139,16 +139,21 @@ namespace sollaza.Services
 
             while(nbGolfCurrent< nb){
                 // storeGolfsByPage returns the previous count plus the server's limit, or 0 when
-                // the request fails or the page is empty.
-                nbGolfCurrent = await this.storeGolfsByPage(page, nbGolfCurrent);
+                // the request fails or the page is empty; a failed page keeps the count and the
+                // offset, so the same page is asked again.
+                int stored = await this.storeGolfsByPage(page, nbGolfCurrent);
 
-                page += PageSize;
+                if (stored > 0)
+                {
+                    nbGolfCurrent = stored;
+                    page += PageSize;
+                }
                 // The page variable is a record offset, so progress is offset / total. For
                 // example, with 250 golfs the reports are 0.4, 0.8 and then 1.2, so the value can
                 // pass 1 on the last page.
                 callback((double)(page)/(double)nb);
 
-                if (nbGolfCurrent == 0)
+                if (stored == 0)
                     compteurFails++;
 
                 // The fail counter is never reset, so any two zero results stop the loop, whether

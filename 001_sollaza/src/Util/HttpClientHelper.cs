@@ -13,14 +13,15 @@ namespace sollaza.Util
 
         /// <summary>
         /// Adds source and platform headers, then sends the request. Returns null on any exception,
-        /// including the 8-second timeout. Error status codes still come back as responses.
+        /// including the 8-second timeout. Error status codes still come back as responses. The
+        /// client and the response are this call's own, and the response body is already read.
         /// </summary>
         public static async Task<HttpResponseMessage> sendRequestAsync(HttpRequestMessage httpRequest)
         {
-            httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.Timeout = TimeSpan.FromSeconds(8);
 
-            response = new HttpResponseMessage();
+            HttpResponseMessage response = new HttpResponseMessage();
 
             App _application = Application.Current as App;
             httpRequest.Headers.Add("ff-source", _application.getSollazaAppSource);
@@ -67,7 +68,7 @@ namespace sollaza.Util
         /// </summary>
         public static async Task<byte[]> GetByteArrayAsync(Uri imageUrl)
         {
-            httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.Timeout = TimeSpan.FromSeconds(4);
 
             try
