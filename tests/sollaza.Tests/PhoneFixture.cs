@@ -48,6 +48,8 @@ namespace sollaza.Tests
 		/// <summary>Starts the app on a new phone (a new data folder) and returns its first screen.</summary>
 		public string StartPhone()
 		{
+			// Work the last phone still has queued (a properties save) goes to its own data folder first.
+			Phone.WaitIdle();
 			string data = Path.Combine(Path.GetTempPath(), "sollaza-phone-" + Guid.NewGuid().ToString("N"));
 			phones.Add(data);
 			Environment.SetEnvironmentVariable("SOLLAZA_DATA", data);
