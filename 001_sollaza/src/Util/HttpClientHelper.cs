@@ -9,7 +9,6 @@ namespace sollaza.Util
     public class HttpClientHelper
     {
         static public HttpClient httpClient;
-        static public HttpResponseMessage response;
 
         /// <summary>
         /// Adds source and platform headers, then sends the request. Returns null on any exception,
