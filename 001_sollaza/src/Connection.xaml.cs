@@ -15,7 +15,7 @@ namespace sollaza
         public NavigationPage currentNavPage;
 
         /// <summary>
-        /// Set by the home menu; the page is built in code (Connection.2.xaml.cs InitializeComponent).
+        /// Set by the home menu; the page is built in code (Connection.Layout.cs InitializeComponent).
         /// </summary>
         public bool shouldDisplayAd { get; set; }
 

@@ -137,7 +137,7 @@ class Store
 	/// <summary>A member's value of the member space (ehcp, level), as a number.</summary>
 	double Space(JsonObject m, string field) => double.Parse(Resolve((string)Merged(m, "myspace")[field], null, m), CultureInfo.InvariantCulture);
 
-	// ---- sign-in (Connection.3.xaml.cs): a LoggedUser on every status
+	// ---- sign-in (Connection.SignIn.cs): a LoggedUser on every status
 
 	public async Task<IResult> Auth(HttpRequest r)
 	{
