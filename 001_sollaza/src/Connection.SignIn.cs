@@ -266,30 +266,30 @@ namespace sollaza
         private async void OnForgotHelpClicked(object sender, EventArgs e)
         {
             var action = await DisplayActionSheet(Resx.AppResources.yourChoice, null, Resx.AppResources.cancelBtn, Resx.AppResources.helpConnectionForgotPassword, Resx.AppResources.helpConnectionForgotLicense, Resx.AppResources.helpConnectionNewAccount);
-            bool bShowError = false;
+            bool urlFound = false;
             string url = String.Empty;
             // Affiche l'url pour le mdp perdu en mode externe
             App app = Xamarin.Forms.Application.Current as App;
             if (action == Resx.AppResources.helpConnectionForgotPassword
                 && app.appParameters != null && app.appParameters.lost_password_url != null)
             {
-                bShowError = true;
+                urlFound = true;
                 url = app.appParameters.lost_password_url;
             }
             else if (action == Resx.AppResources.helpConnectionForgotLicense
                 && app.appParameters != null && app.appParameters.lost_license_url != null)
             {
-                bShowError = true;
+                urlFound = true;
                 url = app.appParameters.lost_license_url;
             }
             else if (action == Resx.AppResources.helpConnectionNewAccount
                 && app.appParameters != null && app.appParameters.lost_new_account_url != null)
             {
-                bShowError = true;
+                urlFound = true;
                 url = app.appParameters.lost_new_account_url;
             }
 
-            if (bShowError)
+            if (urlFound)
             {
                 if (url != null && CrossConnectivity.Current.IsConnected)
                 {

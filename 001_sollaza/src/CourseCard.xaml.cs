@@ -178,7 +178,7 @@ namespace sollaza {
 			App mApp = App.Current as App;
 			// 0 means the licence says "F" and women's ratings are used; any other value, a
 			// missing profile, or a missing licence gives 1 and the men's ratings.
-			var ladyFlag = (mApp.myProfil != null && mApp.myProfil.myLicence != null && mApp.myProfil.myLicence.license_sex != null && mApp.myProfil.myLicence.license_sex.Equals("F")) ? 0 : 1;
+			var maleFlag = (mApp.myProfil != null && mApp.myProfil.myLicence != null && mApp.myProfil.myLicence.license_sex != null && mApp.myProfil.myLicence.license_sex.Equals("F")) ? 0 : 1;
 			string sssFrontWoman = mCourse.tees[mTeeIndex].sss_dam_aller;
 			string sssBackWoman = mCourse.tees[mTeeIndex].sss_dam;
 			string slopFrontWoman = mCourse.tees[mTeeIndex].slp_dam_aller;
@@ -190,16 +190,16 @@ namespace sollaza {
 			double sssfvalue;
 			// Ratings arrive as strings with a point and are read whatever the phone's culture;
 			// a value that fails to parse becomes 0.
-			sssfvalue = StringHelper.parseDouble(ladyFlag != 0 ? sssFrontMan : sssFrontWoman);
+			sssfvalue = StringHelper.parseDouble(maleFlag != 0 ? sssFrontMan : sssFrontWoman);
 			double slopfvalue;
-			slopfvalue = StringHelper.parseDouble(ladyFlag != 0 ? slopFrontMan : slopFrontWoman);
+			slopfvalue = StringHelper.parseDouble(maleFlag != 0 ? slopFrontMan : slopFrontWoman);
 			double sssbvalue;
-			sssbvalue = StringHelper.parseDouble(ladyFlag != 0 ? sssBackMan : sssBackWoman);
+			sssbvalue = StringHelper.parseDouble(maleFlag != 0 ? sssBackMan : sssBackWoman);
 			double slopbvalue;
-			slopbvalue = StringHelper.parseDouble(ladyFlag != 0 ? slopBackMan : slopBackWoman);
+			slopbvalue = StringHelper.parseDouble(maleFlag != 0 ? slopBackMan : slopBackWoman);
 
 			int iplay = 0;
-			var parsHash = new Dictionary<int, T> { };
+			var parsHash = new Dictionary<int, TeeHole> { };
 			if (mCourse.course_holes == 18) {
 				iplay = GetCoupRecu(slopbvalue, sssbvalue, (int)mCourse.tees[mTeeIndex].par_total);
 				parsHash.Add(1, mCourse.tees[mTeeIndex].t1);
@@ -398,9 +398,9 @@ namespace sollaza {
 		}
 
 		int GetCoupRecu(double slope, double sss, int par) {
-			Models.MySpace Parameters = (App.Current as App).myProfil?.mySpace;
+			Models.MySpace mySpace = (App.Current as App).myProfil?.mySpace;
 			double vindex;
-			string ind = Parameters == null || string.IsNullOrEmpty(Parameters.ehcp) ? string.Empty : Parameters.ehcp;
+			string ind = mySpace == null || string.IsNullOrEmpty(mySpace.ehcp) ? string.Empty : mySpace.ehcp;
 			// The index has a decimal point whatever the phone's culture; if parsing fails, vindex
 			// is 0 and only sss - par counts.
 			vindex = StringHelper.parseDouble(ind);

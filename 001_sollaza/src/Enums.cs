@@ -29,13 +29,13 @@ namespace sollaza
     }
 
     /// <summary>
-    /// Formula stored in a friendly game's row: the server's "1" (stroke play) reads as
-    /// FormulaShotVar, any other as FormulaStrokePlay (Stableford).
+    /// Formula stored in a friendly game's row: the server's "1" reads as stroke play, any other
+    /// as Stableford.
     /// </summary>
     enum formulaSetting
     {
-        FormulaShotVar = 1,
-        FormulaStrokePlay = 2,
+        FormulaStrokePlay = 1,
+        FormulaStableford = 2,
     }
 
     enum buttons

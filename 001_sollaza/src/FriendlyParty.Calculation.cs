@@ -249,7 +249,6 @@ namespace sollaza
             }
             catch (Exception e)
             {
-                var error = e.Message;
 
                 // The alert is sent to the main thread so that the message can be shown from
                 // whatever thread the exception arose on.

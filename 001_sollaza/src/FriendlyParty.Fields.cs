@@ -31,7 +31,7 @@ namespace sollaza
 		bool isSettingsInitialized, _isEditingGame, isResetingParty, _isMale;
 		Color initialColor;
 		int nbHoles;
-		// Putts cap; also hole 16's index and the stored value of the index calculation.
+		// Putts cap.
 		const int nbMaxPutt = 15;
 		List<Dictionary<int, string>> listScoreTable;
 		Dictionary<int, int> temporaryGamePutts, temporaryGameScore, temporaryGameNet;

@@ -66,7 +66,7 @@ namespace sollaza
                 holePar13.Text = Convert.ToString(mGameScore.par(12));
                 holePar14.Text = Convert.ToString(mGameScore.par(13));
                 holePar15.Text = Convert.ToString(mGameScore.par(14));
-                holePar16.Text = Convert.ToString(mGameScore.par(nbMaxPutt));
+                holePar16.Text = Convert.ToString(mGameScore.par(15));
                 holePar17.Text = Convert.ToString(mGameScore.par(16));
                 holePar18.Text = Convert.ToString(mGameScore.par(17));
 
@@ -76,7 +76,7 @@ namespace sollaza
                 holeDst13.Text = Convert.ToString(mGameScore.dst(12));
                 holeDst14.Text = Convert.ToString(mGameScore.dst(13));
                 holeDst15.Text = Convert.ToString(mGameScore.dst(14));
-                holeDst16.Text = Convert.ToString(mGameScore.dst(nbMaxPutt));
+                holeDst16.Text = Convert.ToString(mGameScore.dst(15));
                 holeDst17.Text = Convert.ToString(mGameScore.dst(16));
                 holeDst18.Text = Convert.ToString(mGameScore.dst(17));
 
@@ -86,7 +86,7 @@ namespace sollaza
                 holeHcp13.Text = Convert.ToString(mGameScore.hcp(12));
                 holeHcp14.Text = Convert.ToString(mGameScore.hcp(13));
                 holeHcp15.Text = Convert.ToString(mGameScore.hcp(14));
-                holeHcp16.Text = Convert.ToString(mGameScore.hcp(nbMaxPutt));
+                holeHcp16.Text = Convert.ToString(mGameScore.hcp(15));
                 holeHcp17.Text = Convert.ToString(mGameScore.hcp(16));
                 holeHcp18.Text = Convert.ToString(mGameScore.hcp(17));
 
@@ -96,7 +96,7 @@ namespace sollaza
                 kick13.Text = Convert.ToString(mGameScore.received(12));
                 kick14.Text = Convert.ToString(mGameScore.received(13));
                 kick15.Text = Convert.ToString(mGameScore.received(14));
-                kick16.Text = Convert.ToString(mGameScore.received(nbMaxPutt));
+                kick16.Text = Convert.ToString(mGameScore.received(15));
                 kick17.Text = Convert.ToString(mGameScore.received(16));
                 kick18.Text = Convert.ToString(mGameScore.received(17));
 
@@ -286,7 +286,7 @@ namespace sollaza
                 colorateCellScore(12, mGameScore.par(12), score13Container, score13);
                 colorateCellScore(13, mGameScore.par(13), score14Container, score14);
                 colorateCellScore(14, mGameScore.par(14), score15Container, score15);
-                colorateCellScore(nbMaxPutt, mGameScore.par(nbMaxPutt), score16Container, score16);
+                colorateCellScore(15, mGameScore.par(15), score16Container, score16);
                 colorateCellScore(16, mGameScore.par(16), score17Container, score17);
                 colorateCellScore(17, mGameScore.par(17), score18Container, score18);
 

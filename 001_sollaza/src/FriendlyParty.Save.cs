@@ -24,13 +24,13 @@ namespace sollaza
 			if(mGameScore != null) {
 				// A score of -1 marks a hole not yet filled in, so any match here means the round
 				// is incomplete.
-				List<GameScore.HoleScore> ceWinning = mGameScore.scoreMatrix.ToList().FindAll(x => x.score == -1);
-				List<GameScore.HoleScore> ceDrawing = mGameScore.scoreMatrix.ToList().FindAll(x => x.score == 0);
+				List<GameScore.HoleScore> unplayedHoles = mGameScore.scoreMatrix.ToList().FindAll(x => x.score == -1);
+				List<GameScore.HoleScore> zeroScoreHoles = mGameScore.scoreMatrix.ToList().FindAll(x => x.score == 0);
 				// Stableford accepts holes scored 0 and only needs every hole filled in. Stroke
 				// play also rejects 0, so every hole needs at least one stroke.
-				if(gameSettings[GameSettingsType.Formula] == GameSettings.FormulaStableford && ceWinning.Count == 0) {
+				if(gameSettings[GameSettingsType.Formula] == GameSettings.FormulaStableford && unplayedHoles.Count == 0) {
 					canSaveLeaveGame = true;
-				} else if(gameSettings[GameSettingsType.Formula] == GameSettings.FormulaStrokePlay && ceWinning.Count == 0 && ceDrawing.Count == 0) {
+				} else if(gameSettings[GameSettingsType.Formula] == GameSettings.FormulaStrokePlay && unplayedHoles.Count == 0 && zeroScoreHoles.Count == 0) {
 					canSaveLeaveGame = true;
 				}
 			}
@@ -133,7 +133,7 @@ namespace sollaza
 						mFriendlyGamePost.t13 = new TeePost{ gross = mGameScore.score(12), putt = mGameScore.putts(12), net = mGameScore.net(12), cps = mGameScore.received(12)};
 						mFriendlyGamePost.t14 = new TeePost{ gross = mGameScore.score(13), putt = mGameScore.putts(13), net = mGameScore.net(13), cps = mGameScore.received(13)};
 						mFriendlyGamePost.t15 = new TeePost{ gross = mGameScore.score(14), putt = mGameScore.putts(14), net = mGameScore.net(14), cps = mGameScore.received(14)};
-						mFriendlyGamePost.t16 = new TeePost{ gross = mGameScore.score(nbMaxPutt), putt = mGameScore.putts(nbMaxPutt), net = mGameScore.net(nbMaxPutt), cps = mGameScore.received(nbMaxPutt)};
+						mFriendlyGamePost.t16 = new TeePost{ gross = mGameScore.score(15), putt = mGameScore.putts(15), net = mGameScore.net(15), cps = mGameScore.received(15)};
 						mFriendlyGamePost.t17 = new TeePost{ gross = mGameScore.score(16), putt = mGameScore.putts(16), net = mGameScore.net(16), cps = mGameScore.received(16)};
 						mFriendlyGamePost.t18 = new TeePost{ gross = mGameScore.score(17), putt = mGameScore.putts(17), net = mGameScore.net(17), cps = mGameScore.received(17)};
 					}
@@ -237,7 +237,6 @@ namespace sollaza
 				// modal is already gone by then.
 				myApp.masterPage.Detail = new DefaultNavigation(new MyFriendlyGamePage());
 			} catch (Exception ex) {
-				var message = ex.Message;
 			}
 
 		}

@@ -49,29 +49,29 @@ namespace sollaza
                     gameType = 0
                 };
                 // Looked up before the editing branch, but only used when not editing.
-                var task = await friendlyGamesEntity.findFriendlyGame(game_id);
+                var savedGame = await friendlyGamesEntity.findFriendlyGame(game_id);
 
-                var isValid = false;
+                var showSettings = false;
 
                 if (_isEditingGame) {
                     try
                     {
-                        int mTeeNumber = 0;
-                        Int32.TryParse(mFriendlyGame.tee_number, out mTeeNumber);
+                        int teeNumber = 0;
+                        Int32.TryParse(mFriendlyGame.tee_number, out teeNumber);
                         this.selectedTee = mCourse.tees.Where(WhereTeeNumberMatch).FirstOrDefault();
                         // A tee number that fails to parse or is 0 is accepted even when no tee
                         // matches; otherwise a missing tee sends the user back to the settings
                         // inputs.
-                        if(mTeeNumber == 0 || this.selectedTee != null)
+                        if(teeNumber == 0 || this.selectedTee != null)
                         {
-                            friendlyGamesTable.formula = mFriendlyGame.game_formula == "1" ? (int)formulaSetting.FormulaShotVar : (int)formulaSetting.FormulaStrokePlay;
+                            friendlyGamesTable.formula = mFriendlyGame.game_formula == "1" ? (int)formulaSetting.FormulaStrokePlay : (int)formulaSetting.FormulaStableford;
                             if (mFriendlyGame.ehcp_type == "0")
                             {
-                                friendlyGamesTable.calcul = nbMaxPutt;
+                                friendlyGamesTable.calcul = (int)GameSettings.CalculIndex;
                             }
                             else if (mFriendlyGame.ehcp_type == "2")
                             {
-                                friendlyGamesTable.calcul = 16;
+                                friendlyGamesTable.calcul = (int)GameSettings.CalculLevel;
                             }
 
                             if (mFriendlyGame.game_holes == "18")
@@ -94,13 +94,12 @@ namespace sollaza
                             }
                             catch (Exception exc)
                             {
-                                var message = exc.Message;
                             }
-                            // Any value not recognised above falls back here: calcul to nbMaxPutt,
-                            // game type to the out half card, formula to shot variant.
+                            // Any value not recognised above falls back here: calcul to the index calculation,
+                            // game type to the out half card, formula to stroke play.
                             if (friendlyGamesTable.calcul == 0)
                             {
-                                friendlyGamesTable.calcul = nbMaxPutt;
+                                friendlyGamesTable.calcul = (int)GameSettings.CalculIndex;
                             }
                             if (friendlyGamesTable.gameType == 0)
                             {
@@ -108,29 +107,29 @@ namespace sollaza
                             }
                             if (friendlyGamesTable.formula == 0)
                             {
-                                friendlyGamesTable.formula = (int)formulaSetting.FormulaShotVar;
+                                friendlyGamesTable.formula = (int)formulaSetting.FormulaStrokePlay;
                             }
                         }
                         else
                         {
-                            isValid = true;
+                            showSettings = true;
                         }
                     }
                     catch
                     {
-                        isValid = true;
+                        showSettings = true;
                     }
 
 
                 }
                 else
                 {
-                    if (task != null)
+                    if (savedGame != null)
                     {
 						var playContinue = await DisplayAlert(AppResources.ongoingGame, AppResources.ongoingGameMsg, AppResources.yes, AppResources.no);
                         if (playContinue)
                         {
-                            this.friendlyGamesTable = task;
+                            this.friendlyGamesTable = savedGame;
                             this.selectedTee = JsonConvert.DeserializeObject<Tees>(this.friendlyGamesTable.teesJson);
                             // party_dt was written with the current culture's ToString, so parsing
                             // it back depends on the same culture.
@@ -139,7 +138,7 @@ namespace sollaza
                         else
                         {
                             // Declining deletes the saved game before the user picks new settings.
-                            var res = await friendlyGamesEntity.deleteFriendlyGame(task);
+                            await friendlyGamesEntity.deleteFriendlyGame(savedGame);
                             ChangeSettingsInputVisibility(true);
                         }
                     }
@@ -149,7 +148,7 @@ namespace sollaza
                     }
                 }
 
-                if (isValid)
+                if (showSettings)
                 {
                     ChangeSettingsInputVisibility(true);
                 }
@@ -263,7 +262,6 @@ namespace sollaza
                 }
                 catch (Exception exc)
                 {
-                    var msg = exc.Message;
                     isValid = false;
 					await DisplayAlert(AppResources.warning, AppResources.unexpedErrorTryAgain, AppResources.ok);
                 }
@@ -279,7 +277,6 @@ namespace sollaza
                     }    
                     catch (Exception exc)
                     {
-                        var msg = exc.Message;
                     }
 
                     InitGameSettings();         
@@ -308,7 +305,6 @@ namespace sollaza
             }
             catch(Exception exc)
             {
-                var message = exc.Message;
 				await DisplayAlert(AppResources.warning, AppResources.dateSelectionError, AppResources.ok);
             }
         }
@@ -380,12 +376,11 @@ namespace sollaza
                     // initialised or a game is being edited.
                     if (!isInitializingBruts && !_isEditingGame)
                     {
-                        var task = await this.friendlyGamesEntity.addScore(this.getFriendlyGame());
+                        await this.friendlyGamesEntity.addScore(this.getFriendlyGame());
                     }
                 }
                 catch(Exception exc)
                 {
-                    var msg = exc.Message;
                 }
             }
 

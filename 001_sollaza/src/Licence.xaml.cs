@@ -285,8 +285,7 @@ namespace sollaza
 
             rootFolder = FileSystem.Current.LocalStorage;
 
-            IFolder folder = await rootFolder.CreateFolderAsync("SollaZa_Files", CreationCollisionOption.OpenIfExists);
-            this.folder = folder;
+            folder = await rootFolder.CreateFolderAsync("SollaZa_Files", CreationCollisionOption.OpenIfExists);
 
             license_recto = null;
             license_verso = null;
@@ -443,14 +442,14 @@ namespace sollaza
 
             // The card is scaled to 90% of the fitted size on phones and 70% on tablets, leaving a
             // margin. For example, 1728x1080 becomes 1555x972 on a phone.
-            var router = Device.Idiom == TargetIdiom.Tablet ? 0.7 : 0.9;
+            var scale = Device.Idiom == TargetIdiom.Tablet ? 0.7 : 0.9;
 
-            SKBitmap leasedBitmap = new SKBitmap((int)(width * router), (int)(phoneWidth * router));
+            SKBitmap resizedBitmap = new SKBitmap((int)(width * scale), (int)(phoneWidth * scale));
 
             // Both target dimensions come from the same ratio, so the aspect ratio is kept.
-            initialBitmap.Resize(leasedBitmap, SKBitmapResizeMethod.Box); //in order to avoid skeweness
+            initialBitmap.Resize(resizedBitmap, SKBitmapResizeMethod.Box); //in order to avoid skeweness
 
-            return leasedBitmap;
+            return resizedBitmap;
         }
 
         async Task getFilesFromPCLStorage()
@@ -523,24 +522,24 @@ namespace sollaza
                 loadUriFromProfil();
             }
 
-            Stream imagePath1 = uriFace1 == null ? null : await HttpClientHelper.GetStreamAsync(uriFace1);
-            Stream imagePath2 = uriFace2 == null ? null : await HttpClientHelper.GetStreamAsync(uriFace2);
+            Stream frontStream = uriFace1 == null ? null : await HttpClientHelper.GetStreamAsync(uriFace1);
+            Stream backStream = uriFace2 == null ? null : await HttpClientHelper.GetStreamAsync(uriFace2);
 
-            if (imagePath1 != null)
+            if (frontStream != null)
             {
-                await drawAndSaveImageAsync(imagePath1, true);
+                await drawAndSaveImageAsync(frontStream, true);
             }
 
-            if (imagePath2 != null)
+            if (backStream != null)
             {
-                await drawAndSaveImageAsync(imagePath2, false);
+                await drawAndSaveImageAsync(backStream, false);
             }
-            imagePath1?.Dispose();
-            imagePath2?.Dispose();
+            frontStream?.Dispose();
+            backStream?.Dispose();
 
             // If either face failed to download, the method reports failure, even when the other
             // face was drawn and saved.
-            if (imagePath1 == null || imagePath2 == null)
+            if (frontStream == null || backStream == null)
             {
                 loadingArea.IsVisible = false;
                 await DisplayAlert(AppResources.warning, AppResources.unexpectedErrorLicenseDownload, AppResources.ok);
@@ -594,10 +593,10 @@ namespace sollaza
                         // rotated and combined onto it by CombineBitmaps.
                         if (!isRectoFace)
                         {
-                            SKBitmap resource = SKBitmap.Decode(barcodeInterface.GetBarcodeStream(application.currentUserLicence, barCodeWidth, barCodeHeight, barCodeMargin));
+                            SKBitmap barcode = SKBitmap.Decode(barcodeInterface.GetBarcodeStream(application.currentUserLicence, barCodeWidth, barCodeHeight, barCodeMargin));
                             List<SKBitmap> items = new List<SKBitmap>();
                             items.Add(bitmap_final);
-                            items.Add(resource);
+                            items.Add(barcode);
                             img = CombineBitmaps(items);
                         }
 
@@ -654,7 +653,7 @@ namespace sollaza
             SKPaint strokePaint = new SKPaint
             {
                 Typeface = typeface,
-                TextSize = Convert.ToInt64(52),
+                TextSize = 52,
                 IsAntialias = true,
                 Color = new SKColor(30, 109, 165)
             };
@@ -662,7 +661,7 @@ namespace sollaza
             SKPaint strokePaint2 = new SKPaint
             {
                 Typeface = typeface,
-                TextSize = Convert.ToInt64(40),
+                TextSize = 40,
                 IsAntialias = true,
                 Color = new SKColor(30, 109, 165)
             };
@@ -670,7 +669,7 @@ namespace sollaza
             SKPaint textPaint = new SKPaint
             {
                 Typeface = typeface,
-                TextSize = Convert.ToInt64(55),
+                TextSize = 55,
                 IsAntialias = true,
                 Color = SKColors.White
             };
@@ -678,7 +677,7 @@ namespace sollaza
             SKPaint circlePaint = new SKPaint
             {
                 Typeface = typeface,
-                TextSize = Convert.ToInt64(55),
+                TextSize = 55,
                 IsAntialias = true,
                 Color = SKColors.LightGray
             };
@@ -691,7 +690,7 @@ namespace sollaza
             SKPaint circlePaint2 = new SKPaint
             {
                 Typeface = typeface,
-                TextSize = Convert.ToInt64(55),
+                TextSize = 55,
                 IsAntialias = true,
                 Color = isValidColor ? colorTee : SKColors.Black
             };
@@ -723,7 +722,7 @@ namespace sollaza
                 SKPaint strokePaintFace1 = new SKPaint
                 {
                     Typeface = typeface,
-                    TextSize = Convert.ToInt64(fontSizeLine1),
+                    TextSize = fontSizeLine1,
                     IsAntialias = true,
                     Color = SKColor.Parse(textColorLine1)
                 };
@@ -731,7 +730,7 @@ namespace sollaza
                 SKPaint strokePaintFace2 = new SKPaint
                 {
                     Typeface = typeface,
-                    TextSize = Convert.ToInt64(fontSizeLine2),
+                    TextSize = fontSizeLine2,
                     IsAntialias = true,
                     Color = SKColor.Parse(textColorLine2)
                 };

@@ -208,7 +208,6 @@ namespace sollaza
 					{
 						// Any exception from the REST calls or the navigation leaves the page as it
 						// is, with the loading error shown.
-						var exMessage = ex.Message;
 						await DisplayAlert(sollaza.Resx.AppResources.warning, sollaza.Resx.AppResources.unableToLoad, sollaza.Resx.AppResources.ok);
 					}
 				}
@@ -257,7 +256,6 @@ namespace sollaza
 				}
 				catch (Exception ex)
 				{
-					var exMessage = ex.Message;
 					await DisplayAlert(sollaza.Resx.AppResources.warning, sollaza.Resx.AppResources.unexpedErrorTryAgain, sollaza.Resx.AppResources.ok);
 				}
 		}

@@ -53,10 +53,10 @@ namespace sollaza.Models
 		}
 
         /// <summary>
-        /// Copies hcp, dst and par from the tee set and marks every hole unplayed with score -1. T
+        /// Copies hcp, dst and par from the tee set and marks every hole unplayed with score -1. tee
         /// and its t1..t9 (and t10..t18 for 18 holes) must be non-null.
         /// </summary>
-        public void initGameScore(Tees T)
+        public void initGameScore(Tees tee)
         {
 			if (this.nineHole)
 			{
@@ -69,108 +69,108 @@ namespace sollaza.Models
 			this.scoreMatrix[0] = new HoleScore
 			{
 				id = 0,
-				hcp = T.t1.hcp,
-				dst = T.t1.dst,
+				hcp = tee.t1.hcp,
+				dst = tee.t1.dst,
 				net = 0,
 				brut = 0,
 				putts = 0,
-				par = T.t1.par,
+				par = tee.t1.par,
 				received = 0,
 				score = -1
 			};
 			this.scoreMatrix[1] = new HoleScore
 			{
 				id = 1,
-				hcp = T.t2.hcp,
-				dst = T.t2.dst,
+				hcp = tee.t2.hcp,
+				dst = tee.t2.dst,
 				net = 0,
 				brut = 0,
 				putts = 0,
-				par = T.t2.par,
+				par = tee.t2.par,
 				received = 0,
 				score = -1
 			};
 			this.scoreMatrix[2] = new HoleScore
 			{
 				id = 2,
-				hcp = T.t3.hcp,
-				dst = T.t3.dst,
+				hcp = tee.t3.hcp,
+				dst = tee.t3.dst,
 				net = 0,
 				brut = 0,
 				putts = 0,
-				par = T.t3.par,
+				par = tee.t3.par,
 				received = 0,
 				score = -1
 			};
 			this.scoreMatrix[3] = new HoleScore
 			{
 				id = 3,
-				hcp = T.t4.hcp,
-				dst = T.t4.dst,
+				hcp = tee.t4.hcp,
+				dst = tee.t4.dst,
 				net = 0,
 				brut = 0,
 				putts = 0,
-				par = T.t4.par,
+				par = tee.t4.par,
 				received = 0,
 				score = -1
 			};
 			this.scoreMatrix[4] = new HoleScore
 			{
 				id = 4,
-				hcp = T.t5.hcp,
-				dst = T.t5.dst,
+				hcp = tee.t5.hcp,
+				dst = tee.t5.dst,
 				net = 0,
 				brut = 0,
 				putts = 0,
-				par = T.t5.par,
+				par = tee.t5.par,
 				received = 0,
 				score = -1
 			};
 			this.scoreMatrix[5] = new HoleScore
 			{
 				id = 5,
-				hcp = T.t6.hcp,
-				dst = T.t6.dst,
+				hcp = tee.t6.hcp,
+				dst = tee.t6.dst,
 				net = 0,
 				brut = 0,
 				putts = 0,
-				par = T.t6.par,
+				par = tee.t6.par,
 				received = 0,
 				score = -1
 			};
 			this.scoreMatrix[6] = new HoleScore
 			{
 				id = 6,
-				hcp = T.t7.hcp,
-				dst = T.t7.dst,
+				hcp = tee.t7.hcp,
+				dst = tee.t7.dst,
 				net = 0,
 				brut = 0,
 				putts = 0,
-				par = T.t7.par,
+				par = tee.t7.par,
 				received = 0,
 				score = -1
 			};
 			this.scoreMatrix[7] = new HoleScore
 			{
 				id = 7,
-				hcp = T.t8.hcp,
-				dst = T.t8.dst,
+				hcp = tee.t8.hcp,
+				dst = tee.t8.dst,
 				net = 0,
 				brut = 0,
 				putts = 0,
-				par = T.t8.par,
+				par = tee.t8.par,
 				received = 0,
 				score = -1
 			};
 			this.scoreMatrix[8] = new HoleScore
 			{
 				id = 8,
-				hcp = T.t9.hcp,
-				dst = T.t9.dst,
+				hcp = tee.t9.hcp,
+				dst = tee.t9.dst,
 				net = 0,
 				brut = 0,
 				putts = 0,
-				par = T.t9.par,
+				par = tee.t9.par,
 				received = 0,
 				score = -1
 			};
@@ -181,108 +181,108 @@ namespace sollaza.Models
 				this.scoreMatrix[9] = new HoleScore
 				{
 					id = 9,
-					hcp = T.t10.hcp,
-					dst = T.t10.dst,
+					hcp = tee.t10.hcp,
+					dst = tee.t10.dst,
 					net = 0,
 					brut = 0,
 					putts = 0,
-					par = T.t10.par,
+					par = tee.t10.par,
 					received = 0,
 					score = -1
 				};
 				this.scoreMatrix[10] = new HoleScore
 				{
 					id = 10,
-					hcp = T.t11.hcp,
-					dst = T.t11.dst,
+					hcp = tee.t11.hcp,
+					dst = tee.t11.dst,
 					net = 0,
 					brut = 0,
 					putts = 0,
-					par = T.t11.par,
+					par = tee.t11.par,
 					received = 0,
 					score = -1
 				};
 				this.scoreMatrix[11] = new HoleScore
 				{
 					id = 11,
-					hcp = T.t12.hcp,
-					dst = T.t12.dst,
+					hcp = tee.t12.hcp,
+					dst = tee.t12.dst,
 					net = 0,
 					brut = 0,
 					putts = 0,
-					par = T.t12.par,
+					par = tee.t12.par,
 					received = 0,
 					score = -1
 				};
 				this.scoreMatrix[12] = new HoleScore
 				{
 					id = 12,
-					hcp = T.t13.hcp,
-					dst = T.t13.dst,
+					hcp = tee.t13.hcp,
+					dst = tee.t13.dst,
 					net = 0,
 					brut = 0,
 					putts = 0,
-					par = T.t13.par,
+					par = tee.t13.par,
 					received = 0,
 					score = -1
 				};
 				this.scoreMatrix[13] = new HoleScore
 				{
 					id = 13,
-					hcp = T.t14.hcp,
-					dst = T.t14.dst,
+					hcp = tee.t14.hcp,
+					dst = tee.t14.dst,
 					net = 0,
 					brut = 0,
 					putts = 0,
-					par = T.t14.par,
+					par = tee.t14.par,
 					received = 0,
 					score = -1
 				};
 				this.scoreMatrix[14] = new HoleScore
 				{
 					id = 14,
-					hcp = T.t15.hcp,
-					dst = T.t15.dst,
+					hcp = tee.t15.hcp,
+					dst = tee.t15.dst,
 					net = 0,
 					brut = 0,
 					putts = 0,
-					par = T.t15.par,
+					par = tee.t15.par,
 					received = 0,
 					score = -1
 				};
 				this.scoreMatrix[15] = new HoleScore
 				{
 					id = 15,
-					hcp = T.t16.hcp,
-					dst = T.t16.dst,
+					hcp = tee.t16.hcp,
+					dst = tee.t16.dst,
 					net = 0,
 					brut = 0,
 					putts = 0,
-					par = T.t16.par,
+					par = tee.t16.par,
 					received = 0,
 					score = -1
 				};
 				this.scoreMatrix[16] = new HoleScore
 				{
 					id = 16,
-					hcp = T.t17.hcp,
-					dst = T.t17.dst,
+					hcp = tee.t17.hcp,
+					dst = tee.t17.dst,
 					net = 0,
 					brut = 0,
 					putts = 0,
-					par = T.t17.par,
+					par = tee.t17.par,
 					received = 0,
 					score = -1
 				};
 				this.scoreMatrix[17] = new HoleScore
 				{
 					id = 17,
-					hcp = T.t18.hcp,
-					dst = T.t18.dst,
+					hcp = tee.t18.hcp,
+					dst = tee.t18.dst,
 					net = 0,
 					brut = 0,
 					putts = 0,
-					par = T.t18.par,
+					par = tee.t18.par,
 					received = 0,
 					score = -1
 				};

@@ -288,10 +288,9 @@ namespace sollaza.Models
 	}
 
 	/// <summary>
-	/// Per-hole score line for a competition card. The lowercase class is distinct from T, which
-	/// holds per-hole course data, because C# names are case-sensitive.
+	/// Per-hole score line for a competition card; TeeHole holds the per-hole course data.
 	/// </summary>
-	public class t
+	public class CompetitionHole
 	{
 		public int par { get; set; }
 		public int hcp { get; set; }
@@ -330,24 +329,24 @@ namespace sollaza.Models
 		/// or explicit code. On a 9-hole card the unplayed holes are null when absent from the
 		/// JSON.
 		/// </summary>
-		public t t1 { get; set; }
-		public t t2 { get; set; }
-		public t t3 { get; set; }
-		public t t4 { get; set; }
-		public t t5 { get; set; }
-		public t t6 { get; set; }
-		public t t7 { get; set; }
-		public t t8 { get; set; }
-		public t t9 { get; set; }
-		public t t10 { get; set; }
-		public t t11 { get; set; }
-		public t t12 { get; set; }
-		public t t13 { get; set; }
-		public t t14 { get; set; }
-		public t t15 { get; set; }
-		public t t16 { get; set; }
-		public t t17 { get; set; }
-		public t t18 { get; set; }
+		public CompetitionHole t1 { get; set; }
+		public CompetitionHole t2 { get; set; }
+		public CompetitionHole t3 { get; set; }
+		public CompetitionHole t4 { get; set; }
+		public CompetitionHole t5 { get; set; }
+		public CompetitionHole t6 { get; set; }
+		public CompetitionHole t7 { get; set; }
+		public CompetitionHole t8 { get; set; }
+		public CompetitionHole t9 { get; set; }
+		public CompetitionHole t10 { get; set; }
+		public CompetitionHole t11 { get; set; }
+		public CompetitionHole t12 { get; set; }
+		public CompetitionHole t13 { get; set; }
+		public CompetitionHole t14 { get; set; }
+		public CompetitionHole t15 { get; set; }
+		public CompetitionHole t16 { get; set; }
+		public CompetitionHole t17 { get; set; }
+		public CompetitionHole t18 { get; set; }
 	}
 
 	public class Parameters
@@ -504,7 +503,7 @@ namespace sollaza.Models
 	/// Per-hole course data. dst is an int and tps a string, matching the tps_aller, tps_retour and
 	/// tps_total string totals in Tees.
 	/// </summary>
-	public class T
+	public class TeeHole
 	{
 		public int par { get; set; }
 		public int hcp { get; set; }
@@ -553,24 +552,24 @@ namespace sollaza.Models
 		public string slp_hom_aller { get; set; }
 		public string slp_hom_retour { get; set; }
 		public string slp_hom { get; set; }
-		public T t1 { get; set; }
-		public T t2 { get; set; }
-		public T t3 { get; set; }
-		public T t4 { get; set; }
-		public T t5 { get; set; }
-		public T t6 { get; set; }
-		public T t7 { get; set; }
-		public T t8 { get; set; }
-		public T t9 { get; set; }
-		public T t10 { get; set; }
-		public T t11 { get; set; }
-		public T t12 { get; set; }
-		public T t13 { get; set; }
-		public T t14 { get; set; }
-		public T t15 { get; set; }
-		public T t16 { get; set; }
-		public T t17 { get; set; }
-		public T t18 { get; set; }
+		public TeeHole t1 { get; set; }
+		public TeeHole t2 { get; set; }
+		public TeeHole t3 { get; set; }
+		public TeeHole t4 { get; set; }
+		public TeeHole t5 { get; set; }
+		public TeeHole t6 { get; set; }
+		public TeeHole t7 { get; set; }
+		public TeeHole t8 { get; set; }
+		public TeeHole t9 { get; set; }
+		public TeeHole t10 { get; set; }
+		public TeeHole t11 { get; set; }
+		public TeeHole t12 { get; set; }
+		public TeeHole t13 { get; set; }
+		public TeeHole t14 { get; set; }
+		public TeeHole t15 { get; set; }
+		public TeeHole t16 { get; set; }
+		public TeeHole t17 { get; set; }
+		public TeeHole t18 { get; set; }
 	}
 
 	/// <summary>

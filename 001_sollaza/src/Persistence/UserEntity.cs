@@ -75,7 +75,6 @@ namespace sollaza.Persistence
             }
             catch (Exception e)
             {
-                string test = e.Message;
             }
 
             return userList;

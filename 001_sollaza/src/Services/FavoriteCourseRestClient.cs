@@ -140,7 +140,6 @@ namespace sollaza.Services
 				}
 				catch (Exception ex)
 				{
-					string _e = ex.Message;
 					return null;
 				}
 			}

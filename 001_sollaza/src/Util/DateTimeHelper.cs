@@ -22,7 +22,6 @@ namespace sollaza.Util
             catch (Exception ex)
             {
                 // Parsing error
-                string message = ex.Message;
             }
 
             if (dateTime != DateTime.MinValue)
