@@ -104,8 +104,8 @@ namespace sollaza {
 		/// </summary>
 		public async Task FetchAppParameters() {
 			try {
-				ParametersRestClient parvm = new ParametersRestClient();
-				sollaza.Models.Parameters parameters = await parvm.getParameters();
+				ParametersRestClient parametersClient = new ParametersRestClient();
+				sollaza.Models.Parameters parameters = await parametersClient.getParameters();
 
 				AppParameters = parameters;
 			} catch (Exception) {
@@ -259,7 +259,6 @@ namespace sollaza {
 			profilIsReady = false;
 			isFetchingProfil = false;
 
-			List<GolfInMemory> ss = new List<GolfInMemory>();
 			AppParameters = null;
 
 			CrossConnectivity.Current.ConnectivityChanged += Current_ConnectivityChanged;

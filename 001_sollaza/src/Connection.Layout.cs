@@ -37,8 +37,8 @@ namespace sollaza
             connectingGridView = new Grid();
             connectingGridView.VerticalOptions = LayoutOptions.FillAndExpand;
             connectingGridView.Padding = 20;
-            connectingGridView.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-            connectingGridView.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+            connectingGridView.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            connectingGridView.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
 
             //all connection form
             Grid connectForm = new Grid()
@@ -49,13 +49,13 @@ namespace sollaza
             };
             Grid.SetRow(connectForm, 0);
 
-            connectForm.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-            connectForm.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-            connectForm.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+            connectForm.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            connectForm.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            connectForm.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
 
-            connectForm.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-            connectForm.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-            connectForm.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+            connectForm.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            connectForm.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            connectForm.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
             //licence
             Label licenceLabel = new Label()
@@ -166,8 +166,8 @@ namespace sollaza
             };
             Grid.SetRow(connectingButtons, 1);
 
-            connectingButtons.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-            connectingButtons.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+            connectingButtons.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            connectingButtons.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
 
             //connection button
             Button connectingBtn = new Button()
@@ -176,7 +176,7 @@ namespace sollaza
                 Text = Translate("connectionBtn"),
                 Style = (Style)Application.Current.Resources["oswaldSemiBoldButtonStyle"],
                 BorderRadius = 7,
-                TextColor = new Color(1, 1, 1, 1),
+                TextColor = Color.White,
                 FontSize = 15,
                 FontAttributes = FontAttributes.Bold,
                 VerticalOptions = LayoutOptions.End,
@@ -194,7 +194,7 @@ namespace sollaza
                 Text = Translate("helpConnectionBtn"),
                 Style = (Style)Application.Current.Resources["oswaldSemiBoldButtonStyle"],
                 BorderRadius = 7,
-                TextColor = new Color(1, 1, 1, 1),
+                TextColor = Color.White,
                 FontSize = 15,
                 FontAttributes = FontAttributes.Bold,
                 VerticalOptions = LayoutOptions.End,
@@ -217,26 +217,26 @@ namespace sollaza
                 RowDefinitions = {
                     new RowDefinition {
                         Height = new OnPlatform<GridLength> {
-                            iOS = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("3.2*"),
-                            Android = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("2*")
+                            iOS = new GridLength(3.2, GridUnitType.Star),
+                            Android = new GridLength(2, GridUnitType.Star)
                         }
                     },
                     new RowDefinition {
                         Height = new OnPlatform<GridLength> {
-                            iOS = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("0.5*"),
-                            Android = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("0.3*")
+                            iOS = new GridLength(0.5, GridUnitType.Star),
+                            Android = new GridLength(0.3, GridUnitType.Star)
                         }
                     },
                     new RowDefinition {
                         Height = new OnPlatform<GridLength> {
-                            iOS = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("0.5*"),
-                            Android = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("0.3*")
+                            iOS = new GridLength(0.5, GridUnitType.Star),
+                            Android = new GridLength(0.3, GridUnitType.Star)
                         }
                     },
                     new RowDefinition {
                         Height = new OnPlatform<GridLength> {
-                            iOS = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("2.8*"),
-                            Android = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1.7*")
+                            iOS = new GridLength(2.8, GridUnitType.Star),
+                            Android = new GridLength(1.7, GridUnitType.Star)
                         }
                     }
                 }
@@ -302,8 +302,8 @@ namespace sollaza
             };
             Grid.SetRow(disconnectButtonView, 3);
 
-            disconnectButtonView.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-            disconnectButtonView.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+            disconnectButtonView.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            disconnectButtonView.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
 
             Button logoutBtn = new Button()
             {
@@ -311,7 +311,7 @@ namespace sollaza
                 Text = Translate("logout"),
                 Style = (Style)Application.Current.Resources["oswaldSemiBoldButtonStyle"],
                 BorderRadius = 7,
-                TextColor = new Color(1, 1, 1, 1),
+                TextColor = Color.White,
                 FontSize = 15,
                 FontAttributes = FontAttributes.Bold,
                 VerticalOptions = LayoutOptions.End,
@@ -328,7 +328,7 @@ namespace sollaza
                 Text = Translate("newAccountConnectionBtn"),
                 Style = (Style)Application.Current.Resources["oswaldSemiBoldButtonStyle"],
                 BorderRadius = 7,
-                TextColor = new Color(1, 1, 1, 1),
+                TextColor = Color.White,
                 FontSize = 15,
                 FontAttributes = FontAttributes.Bold,
                 VerticalOptions = LayoutOptions.End,

@@ -20,7 +20,7 @@ namespace sollaza
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Connection : ContentPage
     {
-        #region CONNECTIN
+        #region CONNECTION
         private async void ConnectionButton_Clicked(object sender, EventArgs e)
         {
             if (string.IsNullOrWhiteSpace(LoginEntry.Text))
@@ -33,7 +33,7 @@ namespace sollaza
                 await DisplayAlert(AppResources.formularError, AppResources.passwdError, AppResources.ok);
                 return;
             }
-            var isConnectivityAvailable = (await connectivityAvailable());
+            var isConnectivityAvailable = await connectivityAvailable();
             if (!isConnectivityAvailable) return;
 
             handleLoadingIndexVisibility(true);
@@ -44,12 +44,12 @@ namespace sollaza
 
         async Task<bool> connectivityAvailable()
         {
-            var crossConnectivity = CrossConnectivity.Current.IsConnected;
-            if (!crossConnectivity)
+            var isConnected = CrossConnectivity.Current.IsConnected;
+            if (!isConnected)
             {
                 await DisplayAlert(AppResources.warning, AppResources.noInternetCnxRetry, AppResources.ok);
             }
-            return crossConnectivity;
+            return isConnected;
         }
 
         async void LogoutButton_Clicked(object sender, EventArgs e)
@@ -106,8 +106,7 @@ namespace sollaza
                                 if (httpResponse.StatusCode == HttpStatusCode.OK)
                                 {
                                     var image = await httpResponse.Content.ReadAsByteArrayAsync();
-                                    var bytesArray = image;
-                                    var img = ImageSource.FromStream(() => new MemoryStream(bytesArray));
+                                    var img = ImageSource.FromStream(() => new MemoryStream(image));
                                     logo.Source = img;
                                 }
                             }
@@ -128,8 +127,7 @@ namespace sollaza
                                 if (httpResponse.StatusCode == HttpStatusCode.OK)
                                 {
                                     var image = await httpResponse.Content.ReadAsByteArrayAsync();
-                                    var bytesArray = image;
-                                    var img = ImageSource.FromStream(() => new MemoryStream(bytesArray));
+                                    var img = ImageSource.FromStream(() => new MemoryStream(image));
                                     logo.Source = img;
                                 }
                             }

@@ -16,7 +16,7 @@ namespace sollaza
 			deleteItem.Clicked += OnDeleteUserClicked;
 			// The translation is read once, when the cell is built, so the label does not follow a
 			// later language change.
-			deleteItem.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "remove" }).ProvideValue(null);
+			deleteItem.Text = Translate("remove");
 			deleteItem.IsDestructive = true;
 			// Binds the parameter to the whole row item, so OnDelete receives the User rather than
 			// one of its fields.

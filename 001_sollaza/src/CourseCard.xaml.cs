@@ -96,7 +96,7 @@ namespace sollaza {
 
             foreach (ColumnDefinition def in gridHoleColumns.ColumnDefinitions) {
                 // Hole columns are 51 wide on Android and 60 on other platforms.
-                def.Width = (double)(Device.RuntimePlatform == Device.Android? 51:60);
+                def.Width = Device.RuntimePlatform == Device.Android? 51:60;
             }
 		}
 
@@ -201,7 +201,7 @@ namespace sollaza {
 			int iplay = 0;
 			var parsHash = new Dictionary<int, TeeHole> { };
 			if (mCourse.course_holes == 18) {
-				iplay = GetCoupRecu(slopbvalue, sssbvalue, (int)mCourse.tees[mTeeIndex].par_total);
+				iplay = GetCoupRecu(slopbvalue, sssbvalue, mCourse.tees[mTeeIndex].par_total);
 				parsHash.Add(1, mCourse.tees[mTeeIndex].t1);
 				parsHash.Add(2, mCourse.tees[mTeeIndex].t2);
 				parsHash.Add(3, mCourse.tees[mTeeIndex].t3);
@@ -222,7 +222,7 @@ namespace sollaza {
 				parsHash.Add(18, mCourse.tees[mTeeIndex].t18);
 			} else {
 				// A course that is not 18 holes uses the front-nine ratings and par_aller.
-				iplay = GetCoupRecu(slopfvalue, sssfvalue, (int)mCourse.tees[mTeeIndex].par_aller);
+				iplay = GetCoupRecu(slopfvalue, sssfvalue, mCourse.tees[mTeeIndex].par_aller);
 				parsHash.Add(1, mCourse.tees[mTeeIndex].t1);
 				parsHash.Add(2, mCourse.tees[mTeeIndex].t2);
 				parsHash.Add(3, mCourse.tees[mTeeIndex].t3);

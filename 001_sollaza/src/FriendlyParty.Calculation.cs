@@ -136,12 +136,12 @@ namespace sollaza
         private void initGlobalVar()
         {
             // initialisation isMale
-            var gameTemp = Application.Current as App;
+            var app = Application.Current as App;
             // _isMale is only ever set to false here. It keeps its previous value unless the
             // licence sex is "F".
-            if (gameTemp.myProfil != null && gameTemp.myProfil.myLicence != null
-                                                                && gameTemp.myProfil.myLicence.license_sex != null
-                                                                && gameTemp.myProfil.myLicence.license_sex.Equals("F"))
+            if (app.myProfil != null && app.myProfil.myLicence != null
+                                                                && app.myProfil.myLicence.license_sex != null
+                                                                && app.myProfil.myLicence.license_sex.Equals("F"))
             {
                 _isMale = false;
             }

@@ -139,7 +139,7 @@ namespace sollaza
             foreach (var item in gridHoleColumns.ColumnDefinitions)
             {
                 // Every hole column gets a fixed width, 53 on Android and 63 on other platforms.
-                item.Width = Device.RuntimePlatform == "Android" ? 53 : 63;
+                item.Width = Device.RuntimePlatform == Device.Android ? 53 : 63;
             }
 
             // The header of the last row reads as Stableford net only for the Stableford formula.

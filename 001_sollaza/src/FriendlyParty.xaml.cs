@@ -220,35 +220,35 @@ namespace sollaza
 			}
 
 			// The result reads like "25/12/2020 - 14h05". The colon of HH:mm is replaced by 'h'.
-			string sGDLText = string.Format("{0:dd/MM/yyyy}", friendlyPartyDate);
-			sGDLText += " - ";
-			sGDLText += friendlyPartyDate.ToString("HH\\:mm").Replace(':', 'h');
+			string gameDataText = string.Format("{0:dd/MM/yyyy}", friendlyPartyDate);
+			gameDataText += " - ";
+			gameDataText += friendlyPartyDate.ToString("HH\\:mm").Replace(':', 'h');
 
 			// Only the recognised formula and game type values add a section to the label. Any
 			// other value adds nothing.
 			if (gameSettings[GameSettingsType.Formula] == GameSettings.FormulaStableford)
 			{
-				sGDLText += " - " + AppResources.stablefordShort;
+				gameDataText += " - " + AppResources.stablefordShort;
 			}
 			else if (gameSettings[GameSettingsType.Formula] == GameSettings.FormulaStrokePlay)
 			{
-				sGDLText += " - " + AppResources.strokeplayShort;
+				gameDataText += " - " + AppResources.strokeplayShort;
 			}
 			if (gameSettings[GameSettingsType.GameType] == GameSettings.GameTypeIn)
 			{
-				sGDLText += " - " + btnSettingsGameTypeIn.Text;
+				gameDataText += " - " + btnSettingsGameTypeIn.Text;
 			}
 			else if (gameSettings[GameSettingsType.GameType] == GameSettings.GameTypeOut)
 			{
-				sGDLText += " - " + btnSettingsGameTypeOut.Text;
+				gameDataText += " - " + btnSettingsGameTypeOut.Text;
 			}
 			else if (gameSettings[GameSettingsType.GameType] == GameSettings.GameTypeTotal)
 			{
-				sGDLText += " - " + btnSettingsGameTypeTotal.Text;
+				gameDataText += " - " + btnSettingsGameTypeTotal.Text;
 			}
 
 			//Complete the Label with the others game settings values
-			gameDataLabel.Text = sGDLText;
+			gameDataLabel.Text = gameDataText;
 		}
 
 		//Handle tap event on the labels score item,

@@ -185,8 +185,6 @@ namespace sollaza
                 calculateButton.BorderColor = Color.LightGray;
             }
 
-            var App = Xamarin.Forms.Application.Current as App;
-
             TapGestureRecognizer webButtonTapGestureRecognizer = new TapGestureRecognizer();
             webButtonTapGestureRecognizer.Tapped += (s, e) =>
             {

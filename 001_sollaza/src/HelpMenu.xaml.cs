@@ -81,7 +81,7 @@ namespace sollaza
 				var masterPage = new MasterPage(optionSelected.Type);
 				app.masterPage = masterPage;
 
-				if (Device.RuntimePlatform == "iOS")
+				if (Device.RuntimePlatform == Device.iOS)
 				{
 					masterPage.setMenuVisibility (false);
 				}

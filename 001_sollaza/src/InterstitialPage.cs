@@ -10,7 +10,7 @@ namespace sollaza
         {
             BackgroundColor = Color.Black;
 
-            if (Device.RuntimePlatform == "Android") {
+            if (Device.RuntimePlatform == Device.Android) {
                 try
                 {
                     MessagingCenter.Unsubscribe<string>(this, "AdsDone");

@@ -436,9 +436,9 @@ namespace sollaza
             // The card is drawn rotated 270 degrees, so its height is fitted to the screen width.
             // For example, a 1600x1000 image on a 1080-pixel-wide canvas gives ratio 0.926 and a
             // width of about 1728.
-            double ratio = (double)initialBitmap.Height / (double)phoneWidth;
+            double ratio = (double)initialBitmap.Height / phoneWidth;
 
-            double width = (double)(initialBitmap.Width / ratio);
+            double width = initialBitmap.Width / ratio;
 
             // The card is scaled to 90% of the fitted size on phones and 70% on tablets, leaving a
             // margin. For example, 1728x1080 becomes 1555x972 on a phone.

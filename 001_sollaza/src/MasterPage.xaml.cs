@@ -34,7 +34,7 @@ namespace sollaza
 			{
 				// On iOS the menu layout is shown again each time the menu opens or closes, since
 				// setMenuVisibility may have hidden it elsewhere.
-				if (Device.RuntimePlatform == "iOS")
+				if (Device.RuntimePlatform == Device.iOS)
 				{
 					setMenuVisibility(true);
 				}

@@ -86,12 +86,12 @@ namespace sollaza
         async void Handle_ItemTapped(object sender, ItemTappedEventArgs e) {
             if (e.Item == null) return;
 
-            Models.MyCompetitionsListItem testItem = e.Item as Models.MyCompetitionsListItem;
+            Models.MyCompetitionsListItem competitionItem = e.Item as Models.MyCompetitionsListItem;
                           
             // Skips advert items, which carry no detail_url. An item that is not a
-            // MyCompetitionsListItem leaves testItem null and throws here.
-            if (!String.IsNullOrEmpty(testItem.detail_url)) {
-               Device.OpenUri(new Uri(testItem.detail_url));
+            // MyCompetitionsListItem leaves competitionItem null and throws here.
+            if (!String.IsNullOrEmpty(competitionItem.detail_url)) {
+               Device.OpenUri(new Uri(competitionItem.detail_url));
             }
         }
     }

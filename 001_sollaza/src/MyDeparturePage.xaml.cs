@@ -41,16 +41,16 @@ namespace sollaza
 
             if (teeTimeList != null) {
                 List<Models.MyDeparturesListItem> matchToDisplay = new List<Models.MyDeparturesListItem>();
-                foreach (Models.TeeTime player in teeTimeList) {
-                    Models.MyDeparturesListItem playerItem = new Models.MyDeparturesListItem() {
-                        cpt_name = player.cpt_name,
-                        club_shortname= player.club_shortname,
-                        cpt_date = player.cpt_date,
-                        tee_time = player.tee_time,
-                        detail_url = player.detail_url,
+                foreach (Models.TeeTime teeTime in teeTimeList) {
+                    Models.MyDeparturesListItem teeTimeItem = new Models.MyDeparturesListItem() {
+                        cpt_name = teeTime.cpt_name,
+                        club_shortname= teeTime.club_shortname,
+                        cpt_date = teeTime.cpt_date,
+                        tee_time = teeTime.tee_time,
+                        detail_url = teeTime.detail_url,
                         isAdItem = false
                     };
-                    matchToDisplay.Add(playerItem);
+                    matchToDisplay.Add(teeTimeItem);
                 }
                 // Add Ad
                 if (matchToDisplay.Count >= 3) {
@@ -88,12 +88,12 @@ namespace sollaza
         {
             if (e.Item == null) return;
 
-            Models.MyDeparturesListItem testItem = e.Item as Models.MyDeparturesListItem;
+            Models.MyDeparturesListItem teeTimeItem = e.Item as Models.MyDeparturesListItem;
 
             // Advert items have no detail_url, so tapping one opens nothing. A tapped item of
-            // another type makes testItem null and this line throws.
-            if (!String.IsNullOrEmpty(testItem.detail_url)) {
-                Device.OpenUri(new Uri(testItem.detail_url));
+            // another type makes teeTimeItem null and this line throws.
+            if (!String.IsNullOrEmpty(teeTimeItem.detail_url)) {
+                Device.OpenUri(new Uri(teeTimeItem.detail_url));
             }
         }
     }

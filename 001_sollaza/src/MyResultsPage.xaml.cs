@@ -89,12 +89,12 @@ namespace sollaza
                 return;
 
             // Ad items have no detail_url, so tapping one opens nothing.
-            var SelCompetition = e.Item as MyResultsListItem;
-            if (!String.IsNullOrEmpty(SelCompetition.detail_url))
+            var selectedResult = e.Item as MyResultsListItem;
+            if (!String.IsNullOrEmpty(selectedResult.detail_url))
             {
                 // Opens the link outside the app; a detail_url that is not an absolute URI makes
                 // the Uri constructor throw.
-                Device.OpenUri(new Uri(SelCompetition.detail_url));
+                Device.OpenUri(new Uri(selectedResult.detail_url));
             }
         }
 

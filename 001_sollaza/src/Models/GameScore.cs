@@ -384,9 +384,9 @@ namespace sollaza.Models
 			this.scoreMatrix[index].received = _received;
 		}
 
-		public GameScore(bool _n)
+		public GameScore(bool nineHole)
 		{
-            this.nineHole = _n;
+            this.nineHole = nineHole;
 		}
 
 		/// <summary>

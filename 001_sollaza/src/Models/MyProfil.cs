@@ -57,7 +57,7 @@ namespace sollaza.Models
             MyUrlsRestClient myUrlsClient = new MyUrlsRestClient();
 
 
-            int jterm = 0;
+            int result = 0;
 
 
             // Each part is fetched in its own try block, so one failing service leaves that member
@@ -178,8 +178,8 @@ namespace sollaza.Models
 
 
 
-            // jterm is never changed above, so this always returns 0 whatever succeeded or failed.
-            return jterm;
+            // result is never changed above, so this always returns 0 whatever succeeded or failed.
+            return result;
 
         }
 

@@ -82,8 +82,8 @@ namespace sollaza.Persistence
         /// </summary>
         public async Task<List<FriendlyGamesTable>> GetAllFriendlyGames()
         {
-            string createCommand = "SELECT name FROM sqlite_master WHERE type='table' AND name='FriendlyGames';";
-            var res = await _connection.ExecuteScalarAsync<string>(createCommand);
+            string query = "SELECT name FROM sqlite_master WHERE type='table' AND name='FriendlyGames';";
+            var res = await _connection.ExecuteScalarAsync<string>(query);
             // ExecuteScalarAsync yields null when the table is missing, and a null string compares
             // as unequal to the table name.
             if (string.Compare(res, tableName) == 0)
@@ -101,8 +101,8 @@ namespace sollaza.Persistence
 		/// </summary>
 		public async Task<bool> TableExists()
 		{
-		    string createCommand = "SELECT name FROM sqlite_master WHERE type='table' AND name='FriendlyGames';";
-			var res = await _connection.ExecuteScalarAsync<string>(createCommand);
+		    string query = "SELECT name FROM sqlite_master WHERE type='table' AND name='FriendlyGames';";
+			var res = await _connection.ExecuteScalarAsync<string>(query);
             return (string.Compare(res, tableName) == 0);
 		}
 

@@ -67,10 +67,10 @@ namespace sollaza.Persistence
 
             try
             {
-                string temp = "SELECT name FROM sqlite_master WHERE type='table' AND name='Users';";
+                string query = "SELECT name FROM sqlite_master WHERE type='table' AND name='Users';";
                 // The scalar is null when Users is missing, so the compare fails and an empty list
                 // comes back instead of a query error.
-                if (string.Compare(await _connection.ExecuteScalarAsync<string>(temp), "Users") == 0)
+                if (string.Compare(await _connection.ExecuteScalarAsync<string>(query), "Users") == 0)
                     userList = await _connection.Table<UserTable>().ToListAsync();
             }
             catch (Exception e)
@@ -85,8 +85,8 @@ namespace sollaza.Persistence
         /// </summary> 
         public async Task<bool> TableExists()
         {
-            var temp = "SELECT name FROM sqlite_master WHERE type='table' AND name='Users';";
-            return string.Compare(await _connection.ExecuteScalarAsync<string>(temp), "Users") == 0;
+            var query = "SELECT name FROM sqlite_master WHERE type='table' AND name='Users';";
+            return string.Compare(await _connection.ExecuteScalarAsync<string>(query), "Users") == 0;
         }
 
         /// <summary>
@@ -104,8 +104,8 @@ namespace sollaza.Persistence
         public async Task<int> Count()
         {
             // Throws if the Users table has been dropped, unlike GetAllUsers and TableExists.
-            var temp = "SELECT COUNT(*) FROM Users;";
-            var count = await _connection.ExecuteScalarAsync<int>(temp);
+            var query = "SELECT COUNT(*) FROM Users;";
+            var count = await _connection.ExecuteScalarAsync<int>(query);
 
             return count;
         }

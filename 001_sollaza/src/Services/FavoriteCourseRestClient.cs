@@ -84,7 +84,7 @@ namespace sollaza.Services
 		/// sent club and course ids, plus the server id when one comes back, or null on any
 		/// failure.
 		/// </summary>
-		public async Task<FavoriteCourse> likeNewGame(string _club_id, string _course_id)
+		public async Task<FavoriteCourse> addFavoriteCourse(string _club_id, string _course_id)
 		{
 			Uri uri = new Uri(Url);
 
@@ -94,9 +94,9 @@ namespace sollaza.Services
 			// Request body
 			// ************************
 
-			FavoriteCourse memo = new FavoriteCourse();
-			memo.club_id = _club_id;
-			memo.course_id = _course_id;
+			FavoriteCourse favorite = new FavoriteCourse();
+			favorite.club_id = _club_id;
+			favorite.course_id = _course_id;
 
 			// ************************
 			// Request settings
@@ -111,7 +111,7 @@ namespace sollaza.Services
 
 			// The body is JSON, yet the content type is form-urlencoded. The service must accept
 			// this pairing, so changing either side alters what the server receives.
-			request.Content = new StringContent(JsonConvert.SerializeObject(memo), Encoding.UTF8, "application/x-www-form-urlencoded");
+			request.Content = new StringContent(JsonConvert.SerializeObject(favorite), Encoding.UTF8, "application/x-www-form-urlencoded");
 
 			var response = await HttpClientHelper.sendRequestAsync(request);
 
@@ -124,14 +124,14 @@ namespace sollaza.Services
 					if (_result.favoritecourse_id != null)
 					{
 						// Convert throws on a non-numeric id, and the catch below turns that into
-						// null. An id of zero or less is not stored, but memo is still returned
+						// null. An id of zero or less is not stored, but favorite is still returned
 						// with favoritecourse_id left at its default.
 						var _convert = Convert.ToInt64(_result.favoritecourse_id);
 						if (_convert > 0)
 						{
-							memo.favoritecourse_id = _convert;
+							favorite.favoritecourse_id = _convert;
 						}
-						return memo;
+						return favorite;
 					}
 					else
 					{
@@ -153,7 +153,7 @@ namespace sollaza.Services
 		/// Removes a favourite by appending the id to the endpoint path. Only a 200 response with
 		/// content counts as success.
 		/// </summary>
-		public async Task<bool> unlikeGame(long course_id)
+		public async Task<bool> removeFavoriteCourse(long course_id)
 		{
 			Uri uri = new Uri(Url + "/" + course_id);
 			App currentApp = (Application.Current as App);

@@ -42,7 +42,7 @@ namespace sollaza.Services
         public async Task<List<FriendlyGames>> getMyFriendlyGames(long friendlyGameId = 0)
         {
             // Url Appel
-            var App = Xamarin.Forms.Application.Current as App;
+            var app = Xamarin.Forms.Application.Current as App;
 
             // An id of 0 means "all my games"; any other id fetches that one game at Url/id, e.g.
             // 42 gives Url + "/42".
@@ -50,13 +50,13 @@ namespace sollaza.Services
 
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, new Uri(url));
             // Header
-            request.Headers.Add("ff-pkey", App.getSollazaPkey);
+            request.Headers.Add("ff-pkey", app.getSollazaPkey);
             // Header security
             HeaderSecurity hs = new HeaderSecurity();
-            request.Headers.Add("ff-security", hs.generateHeaderForApi(App.currentUSerPwd));
+            request.Headers.Add("ff-security", hs.generateHeaderForApi(app.currentUSerPwd));
 
             // Header license
-            request.Headers.Add("ff-license", App.currentUserLicence); // Habilitation Usager
+            request.Headers.Add("ff-license", app.currentUserLicence); // Habilitation Usager
             // Appel asynchrone
             var response = await HttpClientHelper.sendRequestAsync(request);
             if (response != null)
@@ -87,18 +87,18 @@ namespace sollaza.Services
         public async Task<RequestResultPost> postFriendlyGame(FriendlyGamesPost fgp)
         {
             // Url Appel
-            var App = Xamarin.Forms.Application.Current as App;
+            var app = Xamarin.Forms.Application.Current as App;
 
             // Create posts to the base Url with no id.
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, new Uri(Url));
             // Header
-            request.Headers.Add("ff-pkey", App.getSollazaPkey);
+            request.Headers.Add("ff-pkey", app.getSollazaPkey);
             // Header security
             HeaderSecurity hs = new HeaderSecurity();
-            request.Headers.Add("ff-security", hs.generateHeaderForApi(App.currentUSerPwd));
+            request.Headers.Add("ff-security", hs.generateHeaderForApi(app.currentUSerPwd));
 
             // Header license
-            request.Headers.Add("ff-license", App.currentUserLicence); // Habilitation Usager
+            request.Headers.Add("ff-license", app.currentUserLicence); // Habilitation Usager
 
             // The body is JSON text but is labelled as form-urlencoded; the server side reads it
             // under that content type.
@@ -126,19 +126,19 @@ namespace sollaza.Services
         public async Task<bool> removeFriendlyGame(long friendlyGameId)
         {
             // Url Appel
-            var App = Xamarin.Forms.Application.Current as App;
+            var app = Xamarin.Forms.Application.Current as App;
 
             // Delete always targets one game by id; no check is made that the id is nonzero.
             var url = Url + "/" + friendlyGameId;
 
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Delete, new Uri(url));
             // Header
-            request.Headers.Add("ff-pkey", App.getSollazaPkey);
+            request.Headers.Add("ff-pkey", app.getSollazaPkey);
             // Header security
             HeaderSecurity hs = new HeaderSecurity();
-            request.Headers.Add("ff-security", hs.generateHeaderForApi(App.currentUSerPwd));
+            request.Headers.Add("ff-security", hs.generateHeaderForApi(app.currentUSerPwd));
             // Header license
-            request.Headers.Add("ff-license", App.currentUserLicence); // Habilitation Usager
+            request.Headers.Add("ff-license", app.currentUserLicence); // Habilitation Usager
 
 
             // Appel asynchrone

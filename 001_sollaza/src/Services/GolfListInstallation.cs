@@ -22,8 +22,6 @@ namespace sollaza.Services
         
         public GolfListInstallation()
         {
-            var app = Application.Current as App;
-
             entity = new Persistence.GolfEntity();
         }
 

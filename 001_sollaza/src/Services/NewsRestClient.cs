@@ -53,7 +53,7 @@ namespace sollaza.Services
 
             if (response != null)
             {
-                if (((int)response.StatusCode) == 200)
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     if (response.Content != null)
                     {
@@ -70,7 +70,7 @@ namespace sollaza.Services
                 {
                     if (response.Content != null)
                     {
-                        string c = await response.Content.ReadAsStringAsync();
+                        await response.Content.ReadAsStringAsync();
                     }
                     return null;
                 }
@@ -108,7 +108,7 @@ namespace sollaza.Services
 
             if (response != null)
             {
-                if (((int)response.StatusCode) == 200)
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     if (response.Content != null)
                     {

@@ -56,7 +56,7 @@ namespace sollaza.Util
                 if (isCourseInPreferences(app, club_id, course_id))
                 {
                     //Unlike
-                    Services.FavoriteCourseRestClient fcr = new Services.FavoriteCourseRestClient();
+                    Services.FavoriteCourseRestClient favoriteClient = new Services.FavoriteCourseRestClient();
                     //Retrieve favorite course id
                     long res = Models.MyFavoriteCoursesList.getFavCourseId(club_id, course_id);
                     // A zero id means no local favourite entry was found, and the tap then does
@@ -69,7 +69,7 @@ namespace sollaza.Util
                              Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                              {
 
-                                 Boolean resp = await fcr.unlikeGame(res);
+                                 Boolean resp = await favoriteClient.removeFavoriteCourse(res);
                                  if (!resp)
                                      await app.MainPage.DisplayAlert(Resx.AppResources.warning, Resx.AppResources.favoriteRemoveError,
                                               Resx.AppResources.ok); 
@@ -88,19 +88,19 @@ namespace sollaza.Util
                 else
                 {
                     //Like
-                    Services.FavoriteCourseRestClient fcr = new Services.FavoriteCourseRestClient();
+                    Services.FavoriteCourseRestClient favoriteClient = new Services.FavoriteCourseRestClient();
                     System.Threading.Tasks.Task.Factory.StartNew(() =>
                     Xamarin.Forms.Device.BeginInvokeOnMainThread(async () =>
                     {
-                        Models.FavoriteCourse retFavCourse = await fcr.likeNewGame(club_id, course_id);
+                        Models.FavoriteCourse retFavCourse = await favoriteClient.addFavoriteCourse(club_id, course_id);
                         if (retFavCourse == null)
                             await app.MainPage.DisplayAlert(Resx.AppResources.warning, Resx.AppResources.favoriteAddError,
                                               Resx.AppResources.ok); 
                         else { 
                             image.Source = new FileImageSource { File = "favon.png" };
-                            fcr = new Services.FavoriteCourseRestClient();
+                            favoriteClient = new Services.FavoriteCourseRestClient();
                             // The whole list is fetched again instead of adding one entry.
-                            Models.MyFavoriteCoursesList.mList = await fcr.getFavoriteCourses();
+                            Models.MyFavoriteCoursesList.mList = await favoriteClient.getFavoriteCourses();
                         }
     }));
                 }

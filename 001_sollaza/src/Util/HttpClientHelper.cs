@@ -53,8 +53,7 @@ namespace sollaza.Util
 
             try
             {
-                Stream _stream = await httpClient.GetStreamAsync(imageUrl);
-                return _stream;
+                return await httpClient.GetStreamAsync(imageUrl);
             }
             catch
             {
@@ -72,8 +71,7 @@ namespace sollaza.Util
 
             try
             {
-                byte[] _byteArray = await httpClient.GetByteArrayAsync(imageUrl);
-                return _byteArray;
+                return await httpClient.GetByteArrayAsync(imageUrl);
             }
             catch
             {
