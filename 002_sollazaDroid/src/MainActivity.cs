@@ -111,33 +111,32 @@ namespace sollaza.Droid
         public async void copyFromAsset()
         {
 
-            string magicFolderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
-            string dbPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "rules.epub");
+            string rulesPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "rules.epub");
 
             //rules.epub이 있으면 복사를 하지 않는다.
-            if (!File.Exists(dbPath))
+            if (!File.Exists(rulesPath))
             {
                 // The copy goes to a ".part" file, renamed only once complete, so an interrupted
                 // copy leaves no truncated rules.epub and is done again at the next start.
-                using (var dbFileStream = new FileStream(dbPath + ".part", FileMode.Create))
+                using (var rulesFileStream = new FileStream(rulesPath + ".part", FileMode.Create))
                 {
                     var buffer = new byte[1024];
                     int length = buffer.Length;
 
-                    var dbAssetStream = BaseContext.Assets.Open("rules.epub");
+                    var rulesAssetStream = BaseContext.Assets.Open("rules.epub");
                     int count;
                     // ReadAsync returns 0 only at the end of the asset. Chunks are 1024 bytes, so
                     // a 2500-byte asset takes three writes of 1024, 1024 and 452 bytes.
-                    while ((count = await dbAssetStream.ReadAsync(buffer, 0, length)) > 0)
+                    while ((count = await rulesAssetStream.ReadAsync(buffer, 0, length)) > 0)
                     {
-                        await dbFileStream.WriteAsync(buffer, 0, count);
+                        await rulesFileStream.WriteAsync(buffer, 0, count);
                     }
 
-                    dbFileStream.Flush();
-                    dbFileStream.Close();
-                    dbAssetStream.Close();
+                    rulesFileStream.Flush();
+                    rulesFileStream.Close();
+                    rulesAssetStream.Close();
                 }
-                File.Move(dbPath + ".part", dbPath);
+                File.Move(rulesPath + ".part", rulesPath);
             }
         }
 
