@@ -347,8 +347,8 @@ namespace sollaza
             mainView.Children.Add(topView,
                 xConstraint: Constraint.Constant(0),
                 yConstraint: Constraint.Constant(0),
-                widthConstraint: Constraint.RelativeToParent((parent) => { return parent.Width * (1.0); }),
-                heightConstraint: Constraint.RelativeToParent((parent) => { return parent.Height * (0.6); })
+                widthConstraint: Constraint.RelativeToParent(parent => parent.Width),
+                heightConstraint: Constraint.RelativeToParent(parent => parent.Height * 0.6)
             );
 
             StackLayout historyView = new StackLayout()
@@ -435,9 +435,9 @@ namespace sollaza
 
             mainView.Children.Add(historyView,
                 xConstraint: Constraint.Constant(0),
-                yConstraint: Constraint.RelativeToParent((parent) => { return parent.Height * (0.6); }),
-                widthConstraint: Constraint.RelativeToParent((parent) => { return parent.Width * (1.0); }),
-                heightConstraint: Constraint.RelativeToParent((parent) => { return parent.Height * (0.4); })
+                yConstraint: Constraint.RelativeToParent(parent => parent.Height * 0.6),
+                widthConstraint: Constraint.RelativeToParent(parent => parent.Width),
+                heightConstraint: Constraint.RelativeToParent(parent => parent.Height * 0.4)
             );
 
             loadingIndexLayout = new StackLayout()
@@ -463,8 +463,8 @@ namespace sollaza
             mainView.Children.Add(loadingIndexLayout,
                 xConstraint: Constraint.Constant(0),
                 yConstraint: Constraint.Constant(0),
-                widthConstraint: Constraint.RelativeToParent((parent) => { return parent.Width * (1.0); }),
-                heightConstraint: Constraint.RelativeToParent((parent) => { return parent.Height * (1.0); })
+                widthConstraint: Constraint.RelativeToParent(parent => parent.Width),
+                heightConstraint: Constraint.RelativeToParent(parent => parent.Height)
             );
 
             // Build the page.

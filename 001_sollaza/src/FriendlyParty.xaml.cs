@@ -27,8 +27,8 @@ namespace sollaza
 			isResetingParty = false;
 			// A non-null saved game puts the page in editing mode. That mode decides where the
 			// hole count and the scores come from.
-			_isEditingGame = friendlyGame == null ? false : true;
-			mFriendlyGame = friendlyGame == null ? null : friendlyGame;
+			_isEditingGame = friendlyGame != null;
+			mFriendlyGame = friendlyGame;
 			// MinValue stands for "no date yet" until a real date is assigned.
 			friendlyPartyDate = DateTime.MinValue;
 			InitGameSettings();
@@ -65,7 +65,7 @@ namespace sollaza
 
 			// The flag passed to GameScore is true only for a 9-hole round. The matrix must be
 			// sized before any scores are copied into it.
-			mGameScore = new GameScore(nbHoles == 9 ? true : false);
+			mGameScore = new GameScore(nbHoles == 9);
 			mGameScore.initGameScore(selectedTee);
 
 			// Index, level and global values are set here because the received-strokes reset and

@@ -93,7 +93,7 @@ namespace sollaza
         private async void Handle_Clicked(object sender, EventArgs e)
         {
 			// The ad flag is passed on so the sign-in page follows the same ad rule.
-			await Navigation.PushAsync (new Connection(){ shouldDisplayAd = this.shouldDisplayAd} as Page);
+			await Navigation.PushAsync (new Connection(){ shouldDisplayAd = this.shouldDisplayAd});
         }
 
         private async void displayAd()

@@ -47,14 +47,12 @@ namespace sollaza
 					updateLoginArea();
 					app.menuToUpdate = false;
 				}
-				return;
 			};
 
 			this.Appearing +=
 			(object sender, EventArgs e) =>
 			{
 				updateLoginArea();
-				return;
 			};
 		}
 

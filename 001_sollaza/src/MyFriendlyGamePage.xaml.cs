@@ -137,7 +137,7 @@ namespace sollaza
 				}
 				myResultsListView.ItemsSource = listItems;
             	// Every branch above adds the ad row, so only the game rows are counted.
-            	noFriendlyGameArea.IsVisible = listItems.Count(item => !item.isAdItem) == 0 ? true : false;
+            	noFriendlyGameArea.IsVisible = listItems.Count(item => !item.isAdItem) == 0;
             }
            
 		}

@@ -69,7 +69,7 @@ namespace sollaza.Persistence
             var query = "SELECT name FROM sqlite_master WHERE type='table' AND name='Notifications';";
             var name = await _connection.ExecuteScalarAsync<string>(query);
             // The scalar is null when no such table exists, and the comparison then gives false.
-            var result = string.Compare(name, "Notifications") == 0 ? true : false;
+            var result = string.Compare(name, "Notifications") == 0;
             return result;
         }
 
