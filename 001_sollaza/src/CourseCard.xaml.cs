@@ -420,40 +420,40 @@ namespace sollaza {
 		/// counts only on 18-hole courses, and any error returns 0.
 		/// </summary>
 		int getHcp(parcours parcoursNeeded) {
-			int parAller = 0, parRetour = 0, parTotal = 0;
+			int hcpAller = 0, hcpRetour = 0, hcpTotal = 0;
 			try {
-				parAller += mCourse.tees[mTeeIndex].t1.hcp;
-				parAller += mCourse.tees[mTeeIndex].t2.hcp;
-				parAller += mCourse.tees[mTeeIndex].t3.hcp;
-				parAller += mCourse.tees[mTeeIndex].t4.hcp;
-				parAller += mCourse.tees[mTeeIndex].t5.hcp;
-				parAller += mCourse.tees[mTeeIndex].t6.hcp;
-				parAller += mCourse.tees[mTeeIndex].t7.hcp;
-				parAller += mCourse.tees[mTeeIndex].t8.hcp;
-				parAller += mCourse.tees[mTeeIndex].t9.hcp;
+				hcpAller += mCourse.tees[mTeeIndex].t1.hcp;
+				hcpAller += mCourse.tees[mTeeIndex].t2.hcp;
+				hcpAller += mCourse.tees[mTeeIndex].t3.hcp;
+				hcpAller += mCourse.tees[mTeeIndex].t4.hcp;
+				hcpAller += mCourse.tees[mTeeIndex].t5.hcp;
+				hcpAller += mCourse.tees[mTeeIndex].t6.hcp;
+				hcpAller += mCourse.tees[mTeeIndex].t7.hcp;
+				hcpAller += mCourse.tees[mTeeIndex].t8.hcp;
+				hcpAller += mCourse.tees[mTeeIndex].t9.hcp;
 
 				if (mCourse.course_holes == 18) {
-					parRetour += mCourse.tees[mTeeIndex].t10.hcp;
-					parRetour += mCourse.tees[mTeeIndex].t11.hcp;
-					parRetour += mCourse.tees[mTeeIndex].t12.hcp;
-					parRetour += mCourse.tees[mTeeIndex].t13.hcp;
-					parRetour += mCourse.tees[mTeeIndex].t14.hcp;
-					parRetour += mCourse.tees[mTeeIndex].t15.hcp;
-					parRetour += mCourse.tees[mTeeIndex].t16.hcp;
-					parRetour += mCourse.tees[mTeeIndex].t17.hcp;
-					parRetour += mCourse.tees[mTeeIndex].t18.hcp;
+					hcpRetour += mCourse.tees[mTeeIndex].t10.hcp;
+					hcpRetour += mCourse.tees[mTeeIndex].t11.hcp;
+					hcpRetour += mCourse.tees[mTeeIndex].t12.hcp;
+					hcpRetour += mCourse.tees[mTeeIndex].t13.hcp;
+					hcpRetour += mCourse.tees[mTeeIndex].t14.hcp;
+					hcpRetour += mCourse.tees[mTeeIndex].t15.hcp;
+					hcpRetour += mCourse.tees[mTeeIndex].t16.hcp;
+					hcpRetour += mCourse.tees[mTeeIndex].t17.hcp;
+					hcpRetour += mCourse.tees[mTeeIndex].t18.hcp;
 				}
-				parTotal = parAller + parRetour;
+				hcpTotal = hcpAller + hcpRetour;
 
 				switch (parcoursNeeded) {
 					case parcours.Aller:
-						return parAller;
+						return hcpAller;
 
 					case parcours.Retour:
-						return parRetour;
+						return hcpRetour;
 
 					case parcours.Total:
-						return parTotal;
+						return hcpTotal;
 				}
 			}
 			catch {

@@ -216,10 +216,10 @@ namespace sollaza.Models
             ResultsRestClient myResultsClient = new ResultsRestClient();
             try
             {
-                List<GolfResult> tresult = await myResultsClient.getMyResults();
-                if (tresult != null)
+                List<GolfResult> results = await myResultsClient.getMyResults();
+                if (results != null)
                 {
-                    this.myResults = tresult;
+                    this.myResults = results;
                 }
             }
             catch
@@ -313,10 +313,10 @@ namespace sollaza.Models
             // and in the meantime update my histo
             try
             {
-                IndexAndLevelHistory thisto = await myHisto.getMyHisto();
-                if (thisto != null)
+                IndexAndLevelHistory history = await myHisto.getMyHisto();
+                if (history != null)
                 {
-                    this.myHistory = thisto;
+                    this.myHistory = history;
                 }
             }
             catch

@@ -60,10 +60,10 @@ namespace sollaza.Persistence
 
         public async Task<GolfTable> getGolfById(string _id)
         {
-            var lb = await _connection.QueryAsync<GolfTable>("select * from Golfs where club_id = ?", _id);
+            var golfs = await _connection.QueryAsync<GolfTable>("select * from Golfs where club_id = ?", _id);
             // Only the first matching row is returned; null when no club has this id.
-            foreach (GolfTable l in lb)
-                return l;
+            foreach (GolfTable golf in golfs)
+                return golf;
 
             return null;
         }

@@ -97,7 +97,7 @@ namespace sollaza.Persistence
             {
                 if (data != null)
                 {
-                    NotificationEntity DBlocal = new NotificationEntity();
+                    NotificationEntity entity = new NotificationEntity();
                     var notification = new NotificationTable();
                     // Only the "body" and "title" keys are read; any other key is ignored, and a
                     // value that fails to convert leaves that field unset.
@@ -119,7 +119,7 @@ namespace sollaza.Persistence
                     // Stored in UTC so the newest-first order does not depend on the device's time
                     // zone.
                     notification.created_at = DateTime.UtcNow;
-                    await DBlocal.insertNotificationAsync(notification);
+                    await entity.insertNotificationAsync(notification);
                 }
             }
             catch (Exception)
